@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace IPress.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BrandSelectorView
+    {
+        public BrandSelectorView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace IPress.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MyAccountView : ContentView
+    {
+        public MyAccountView ()
+        {
+			InitializeComponent ();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Zenmebex.API.DataTransferObjects
+{
+    public class CreateParameterDto
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zenmebex.Communication.BluetoothLE
+{
+    public enum DeviceState
+    {
+        Connecting = 0,
+        Connected,
+        Disconnecting,
+        Disconnected
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace Zenmebex.Communication.BluetoothLE
+{
+    public class DiscoveredBluetoothLEDevice
+    {
+        DateTime _lastDiscovered;
+        readonly IBluetoothLEDevice _device;
+        internal DiscoveredBluetoothLEDevice(IBluetoothLEDevice device)
+        {
+            UpdateLastDiscovered(DateTime.Now);
+            _device = device;
+        }
+
+        public DateTime LastDiscovered { get { return _lastDiscovered; } }
+        void UpdateLastDiscovered(DateTime lastEcho)
+        {
+            _lastDiscovered = lastEcho;
+        }
+
+        public IBluetoothLEDevice Device { get { return _device; } }
+        internal void UpdateLastDiscovered() { UpdateLastDiscovered(DateTime.Now);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zenmebex.Communication.BluetoothLE
+{
+    public enum EncodingType
+    {
+        ASCII,
+        Unicode
+    }
+}

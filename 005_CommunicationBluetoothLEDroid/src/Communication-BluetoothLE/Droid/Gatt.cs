@@ -1,0 +1,167 @@
+using Android.Bluetooth;
+using Android.Content;
+using Zenmebex.Logging;
+using System;
+using System.Linq;
+
+namespace Zenmebex.Communication.BluetoothLE.Droid
+{
+    public class Gatt : IGatt
+    {
+        private BluetoothGatt _bluetoothGatt;
+        private GattEventForwarder _callback;
+        private bool _deviceConntectionEstablished;
+
+        public Gatt()
+        {
+            _deviceConntectionEstablished = false;
+        }
+
+        public event EventHandler OnConnected;
+        public event EventHandler OnDisconnected;
+        public event EventHandler<ServicesDiscoveredEventArgs> OnServicesDiscovered;
+        /// <summary>
+        /// Called for characteristics that wasnt't read with "Read Characteristic Value" and that wasn't written with "Write Characteristic Value" with the response set to "false".
+        /// </summary>
+        public event EventHandler<CharacteristicUpdatedEventArgs> OnCharacteristicValueUpdate;
+        public event EventHandler<CharacteristicUpdatedEventArgs> OnCharacteristicValueRead;
+        public event EventHandler<CharacteristicUpdatedEventArgs> OnCharacteristicValueWrite;
+        public event EventHandler<DescriptorUpdatedEventArgs> OnDescriptorValueUpdate;
+
+        internal void Connect(Context context, BluetoothDevice device)
+        {
+            CheckForConnection(false);
+
+            _callback = new GattEventForwarder(this);
+            _callback.AddCharacteristicChangedHandler(new EventHandler<GattConnectionStateChangedEventArgs>(HandleCallback));
+            _callback.AddCharacteristicChangedHandler(new EventHandler<ServicesDiscoveredEventArgs>(HandleCallback));
+            _callback.AddCharacteristicChangedHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleCallback));
+            _callback.AddCharacteristicReadHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleSubscriptionCallback));
+            _callback.AddCharacteristicWrittenHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleSubscriptionWriteCallback));
+            _callback.AddCharacteristicChangedHandler(new EventHandler<DescriptorUpdatedEventArgs>(HandleCallback));
+
+            _bluetoothGatt = device.ConnectGatt(context, false, _callback);
+            _deviceConntectionEstablished = true;
+        }
+
+
+        public void Disconnect()
+        {
+            CheckForConnection();
+
+            _bluetoothGatt.Disconnect();
+            _bluetoothGatt.Close();
+            _deviceConntectionEstablished = false;
+        }
+
+        public void DiscoverServices()
+        {
+            CheckForConnection();
+
+            _bluetoothGatt.DiscoverServices();
+        }
+
+        public void ReadCharacteristicValue(IBluetoothLECharacteristic characteristic)
+        {
+            CheckForConnection();
+
+            Logger.WriteToLog("Read Characteristic with UUID " + characteristic.Uuid.ToString());
+            _bluetoothGatt.ReadCharacteristic(characteristic.GetNativeCharacteristic());
+        }
+
+        public void SubscribeCharacteristic(SubscriptionType subscriptionType, IBluetoothLECharacteristic characteristic)
+        {
+            CheckForConnection();
+
+            var nativeCharacteristic = characteristic.GetNativeCharacteristic();
+
+            _bluetoothGatt.SetCharacteristicNotification(nativeCharacteristic, true);
+
+            var descriptor = nativeCharacteristic.GetDescriptor(Java.Util.UUID.FromString("00002902-0000-1000-8000-00805f9b34fb"));
+
+            switch (subscriptionType)
+            {
+                case SubscriptionType.Notification:
+                    descriptor.SetValue(BluetoothGattDescriptor.EnableNotificationValue.ToArray());
+                    break;
+                case SubscriptionType.Indication:
+                    descriptor.SetValue(BluetoothGattDescriptor.EnableIndicationValue.ToArray());
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException("subscriptionType");
+            }
+
+            _bluetoothGatt.WriteDescriptor(descriptor);
+        }
+
+        public void UnsubscribeCharacteristic(IBluetoothLECharacteristic characteristic)
+        {
+            CheckForConnection();
+
+            var nativeCharacteristic = characteristic.GetNativeCharacteristic();
+
+            _bluetoothGatt.SetCharacteristicNotification(nativeCharacteristic, false);
+
+            var descriptor = nativeCharacteristic.GetDescriptor(Java.Util.UUID.FromString("00002902-0000-1000-8000-00805f9b34fb"));
+            descriptor.SetValue(BluetoothGattDescriptor.DisableNotificationValue.ToArray());
+
+            _bluetoothGatt.WriteDescriptor(descriptor);
+        }
+
+        public void WriteCharacteristicValue(IBluetoothLECharacteristic characteristic, byte[] value, bool withResponse)
+        {
+            CheckForConnection();
+
+            Logger.WriteToLog($"Write to characteristic with UUID {characteristic.Uuid.ToString()} value {BitConverter.ToString(value)} and response {withResponse}");
+            var nativeCharacteristic = characteristic.GetNativeCharacteristic();
+
+            nativeCharacteristic.SetValue(value);
+            nativeCharacteristic.WriteType = withResponse ? GattWriteType.Default : GattWriteType.NoResponse;
+
+            if (!_bluetoothGatt.WriteCharacteristic(nativeCharacteristic))
+                throw new Exception("GATT Write failed");
+        }
+
+        private void CheckForConnection(bool establishedConnection = true)
+        {
+            if (_deviceConntectionEstablished && !establishedConnection)
+                throw new InvalidOperationException("Connection is already established");
+
+            if (!_deviceConntectionEstablished && establishedConnection)
+                throw new InvalidOperationException("Connection hasn't been established");
+        }
+
+        private void HandleCallback(object sender, GattConnectionStateChangedEventArgs e)
+        {
+            if (e.Success && e.NewState == DeviceState.Connected)
+                OnConnected?.Invoke(this, new EventArgs());
+            else
+                OnDisconnected?.Invoke(this, new EventArgs());
+        }
+
+        private void HandleCallback(object sender, ServicesDiscoveredEventArgs e)
+        {
+            OnServicesDiscovered?.Invoke(this, e);
+        }
+
+        private void HandleCallback(object sender, CharacteristicUpdatedEventArgs e)
+        {
+            OnCharacteristicValueUpdate?.Invoke(this, e);
+        }
+
+        private void HandleSubscriptionCallback(object sender, CharacteristicUpdatedEventArgs e)
+        {
+            OnCharacteristicValueRead?.Invoke(this, e);
+        }
+
+        private void HandleSubscriptionWriteCallback(object sender, CharacteristicUpdatedEventArgs e)
+        {
+            OnCharacteristicValueWrite?.Invoke(this, e);
+        }
+
+        private void HandleCallback(object sender, DescriptorUpdatedEventArgs e)
+        {
+            OnDescriptorValueUpdate?.Invoke(this, e);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+#pragma warning disable 1591
+
+namespace Zenmebex.Communication.BluetoothLE.Droid
+{
+
+    public partial class Resource
+    {
+        
+        public partial class Style
+        {
+            
+            private Style()
+            {
+            }
+        }
+    }
+}
+#pragma warning restore 1591

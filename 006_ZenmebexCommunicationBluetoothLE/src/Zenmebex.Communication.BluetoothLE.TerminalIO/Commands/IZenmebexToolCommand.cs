@@ -1,0 +1,19 @@
+namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
+{
+  /// <summary>
+  /// Ein Command wird an Gerät gesendet
+  /// </summary>
+  public interface IZenmebexToolCommand
+  {
+    /// <summary>
+    /// Command für das Gerät
+    /// </summary>
+    string Command { get; }
+
+    /// <summary>
+    /// Rohdaten des Befehls laden
+    /// </summary>
+    /// <returns></returns>
+    byte[] GetCommandBytes();
+  }
+}

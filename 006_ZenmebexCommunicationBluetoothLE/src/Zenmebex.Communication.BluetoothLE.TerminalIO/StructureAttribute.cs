@@ -1,0 +1,11 @@
+using System;
+
+namespace Zenmebex.Communication.BluetoothLE.TerminalIO.DataStructure
+{
+    public class StructureAttribute : Attribute
+    {
+        public StructureAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zenmebex.Logging
+{
+    public enum LogLevel
+    {
+        Critical = 1,
+        Error = 2,
+        Warning = 3,
+        Information = 4
+    }
+}

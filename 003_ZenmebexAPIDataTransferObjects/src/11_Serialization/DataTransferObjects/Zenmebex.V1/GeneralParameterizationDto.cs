@@ -153,7 +153,7 @@ namespace Zenmebex.API.DataTransferObjects.Zenmebex.V1
         }
     }
 
-    public class BatteryTypeDto
+    public partial class BatteryTypeDto
     {
         public int BatteryTypeId { get; set; }
         public string BatteryTypeName { get; set; }

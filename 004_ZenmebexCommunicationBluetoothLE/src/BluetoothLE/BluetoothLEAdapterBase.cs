@@ -27,6 +27,7 @@ namespace Zenmebex.Communication.BluetoothLE
             var connectionResult = await this.ConnectInternalAsync(device);
             var connection = new BluetoothLEConnection(this, connectionResult.Gatt);
             device.SetConnection(connection);
+            this.RaiseOnDeviceConnected(this, new DeviceConnectionEventArgs(device, DeviceConnectionEventArgs.ConnectionState.Connected));
         }
 
         protected abstract Task<GattConnectionResult> ConnectInternalAsync(IBluetoothLEDevice device);
@@ -63,7 +64,7 @@ namespace Zenmebex.Communication.BluetoothLE
 
         public async Task RequestEnableBluetoothAsync()
         {
-            await this.RequestEnableBluetoothInternal();
+            IsBluetoothEnabled = await this.RequestEnableBluetoothInternal();
             return;
         }
 

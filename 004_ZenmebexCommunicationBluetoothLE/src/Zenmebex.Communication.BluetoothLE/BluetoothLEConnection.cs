@@ -165,6 +165,7 @@ namespace Zenmebex.Communication.BluetoothLE
                 tcs.TrySetResult(true);
             };
             _gatt.OnDescriptorValueUpdate += handler;
+            _subscriptions.Add(characteristic, callback);
             try
             {
                 _gatt.SubscribeCharacteristic(subscriptionType, characteristic);

@@ -39,6 +39,7 @@ namespace Zenmebex.Communication.BluetoothLE
             {
                 connection.OnConnected += Connection_OnConnected;
                 connection.OnDisconnected += Connection_OnDisconnected;
+                SetState(DeviceState.Connected);
             }
 
             _Connection = connection;

@@ -80,7 +80,7 @@ namespace Zenmebex.Communication.BluetoothLE
 
             if (args.DiscoveredDevice.Name.StartsWith("ZENMEBEX"))
             {
-                if (!DiscoveredDevices.Any(d => d.Adapter == args.DiscoveredDevice.Adapter))
+                if (!DiscoveredDevices.Any(d => d.Device.Id == args.DiscoveredDevice.Id))
                 {
                     // new device
                     DiscoveredDevices.Add(new DiscoveredBluetoothLEDevice(args.DiscoveredDevice));
@@ -88,7 +88,7 @@ namespace Zenmebex.Communication.BluetoothLE
                 else
                 {
                     // update last discovery
-                    DiscoveredDevices.Single(d => d.Adapter == args.DiscoveredDevice.Adapter).UpdateLastDiscovered();
+                    DiscoveredDevices.Single(d => d.Device.Id == args.DiscoveredDevice.Id).UpdateLastDiscovered();
                 }
             }
         }
@@ -115,7 +115,7 @@ namespace Zenmebex.Communication.BluetoothLE
             if (serviceUuids == null)
                 throw new ArgumentNullException("serviceUuids");
 
-            await Task.Run(() => Adapter.StartDiscovering());
+            await Task.Run(() => Adapter.StartDiscovering(serviceUuids));
         }
 
         public async Task StopDiscoveringAsync()

@@ -67,5 +67,17 @@ namespace Zenmebex.Communication.BluetoothLE
                 Characteristic = device;
             }
         }
+
+        private sealed partial class CharacteristicSubscription
+        {
+            public IBluetoothLECharacteristic Characteristic { get { return _Characteristic; } set { _Characteristic = value; } }
+
+            public IEnumerable<Action<byte[]>> Callbacks { get { return _Callbacks; } }
+
+            public void AddCallback(Action<byte[]> callback)
+            {
+                _Callbacks.Add(callback);
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Zenmebex.Communication.BluetoothLE
 {
@@ -32,6 +33,11 @@ namespace Zenmebex.Communication.BluetoothLE
         /// Will initiate the bluetooth-gatt discovery mechanism.
         /// </summary>
         void DiscoverServices();
+
+        /// <summary>
+        /// Gets the services found by the last discovery.
+        /// </summary>
+        IEnumerable<IBluetoothLEService> GetDiscoveredServices();
 
         void ReadCharacteristicValue(IBluetoothLECharacteristic characteristic);
 

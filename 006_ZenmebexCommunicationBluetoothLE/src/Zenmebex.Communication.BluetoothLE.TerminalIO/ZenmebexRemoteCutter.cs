@@ -82,7 +82,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
             while (ContinueRealTimeMode)
             {
                 await Task.Delay(250);
-                Logger.WriteToLog("Trying to enter realtime mode.", LogLevel.Info);
+                Logger.WriteToLog("Trying to enter realtime mode.", LogLevel.Information);
 
                 ZenmebexToolResponseRealtimeMode realtimeResponse = null;
 
@@ -94,7 +94,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
                     if (realtimeResponse.Success)
                     {
                         _realTimeModeReadErrorCount = 0;
-                        Logger.WriteToLog("Realtime Mode entered", LogLevel.Info);
+                        Logger.WriteToLog("Realtime Mode entered", LogLevel.Information);
 
                         SetIsInRealtimeMode(true);
                         OnRealTimeModeEntered?.Invoke(this, new EventArgs());
@@ -118,7 +118,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
                 Logger.WriteToLog(
                     String.Format(
                         "Errors entering realtime Mode = {0}, stop requested = {1}",
-                        _realTimeModeReadErrorCount, ContinueRealTimeMode), LogLevel.Info);
+                        _realTimeModeReadErrorCount, ContinueRealTimeMode), LogLevel.Information);
             }
 
             await StopRealTimeModeAsync();
@@ -137,7 +137,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
             }
             catch (Exception exc)
             {
-                Logger.WriteToLog("Exiting service mode failed.", LogLevel.Info);
+                Logger.WriteToLog("Exiting service mode failed.", LogLevel.Information);
                 Logger.WriteToLog(exc, LogLevel.Error);
             }
         }
@@ -156,13 +156,13 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
                 controlWordCommand.Action = _actionTypeToApply;
 
                 Logger.WriteToLog(String.Format("Sending command change to Control Word = {0}", controlWordCommand.Action),
-                    LogLevel.Info);
+                    LogLevel.Information);
                 try
                 {
                     var response = await SendCommandAsync(controlWordCommand, _deltaReadIntervalForErrorState);
                     Logger.WriteToLog(
                         String.Format("In real time mode = {0}", response.IsInRealtimeMode),
-                        LogLevel.Info);
+                        LogLevel.Information);
 
                     if (!response.IsInRealtimeMode)
                     {

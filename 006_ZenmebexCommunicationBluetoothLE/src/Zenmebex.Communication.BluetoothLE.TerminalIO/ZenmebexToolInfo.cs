@@ -56,8 +56,8 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
 
             var info = new ZenmebexToolInfo
             {
-                Type = EncodingHelper.GetString(ipressData.MaterialNumber),
-                SerialNumber = EncodingHelper.GetString(ipressData.IdString),
+                Type = EncodingHelper.GetString(ipressData.MaterialNumber, EncodingType.ASCII),
+                SerialNumber = EncodingHelper.GetString(ipressData.IdString, EncodingType.ASCII),
                 TotalOperations = totalCount,
                 TotalFaultyOperations = BitConverter.ToUInt16(counterData.Total.ErrorRunningMotorCount, 0) + BitConverter.ToUInt16(counterData.Total.ErrorNotRunningMotorCount, 0),
                 LastServiceDate = lastServiceDate,

@@ -26,8 +26,8 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         {
             var profile = new ZenmebexToolProfile();
             profile.Id = BitConverter.ToInt16(userProfile.Ident, 0);
-            profile.Name = EncodingHelper.GetString(userProfile.Information.Name);
-            profile.Description = EncodingHelper.GetString(userProfile.Information.Description);
+            profile.Name = EncodingHelper.GetString(userProfile.Information.Name, EncodingType.ASCII);
+            profile.Description = EncodingHelper.GetString(userProfile.Information.Description, EncodingType.ASCII);
             profile.IsRemoteControl = userProfile.Parameter.RemoteControl == 1;
 
             profile.IsActive = false;

@@ -64,8 +64,8 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
       _creditsTx = _service.GetCharacteristic(Constants.UARTCreditsTXCharacteristicUuid);
 
       //Benachrichtigungen für ServiceTx+ServiceRx aktivieren
-      await _connection.SubscribeCharacteristicAsync(SubscriptionType.Indicate, _serviceTx, OnCreditsTxNotify);
-      await _connection.SubscribeCharacteristicAsync(SubscriptionType.Notify, _serviceRx, OnServiceTxNotify);
+      await _connection.SubscribeCharacteristicAsync(SubscriptionType.Indication, _creditsTx, OnCreditsTxNotify);
+      await _connection.SubscribeCharacteristicAsync(SubscriptionType.Notification, _serviceTx, OnServiceTxNotify);
 
       //Anzahl der Credits an Tool senden
       await _connection.WriteValueAsync(_creditsRx, new byte[] { Convert.ToByte(Constants.MaxCredits) }, true);
@@ -154,7 +154,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
       if(_rxCredits > Constants.MaxCredits)
       {
         //Tool sendet mehr als geht => Dokumentation nicht eingebaltet
-        Logger.WriteToLog("Tool sent too much credits", LogLevel.Info);
+        Logger.WriteToLog("Tool sent too much credits", LogLevel.Information);
       }
       //Buffer ggf leeren
       EmptyBuffer();

@@ -87,16 +87,18 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         //Buffer füllen
         dataBuffer.AddRange(data);
         //Wenn Antwort fehlerhaft Ende
-        if (dataBuffer.Count > responseObject.GetReportedDataLength(data))
+        if (dataBuffer.Count > responseObject.GetReportedFullLength(data))
         {
-          Logger.WriteToLog(String.Format("Response Invalid (has error response?) Expected length: {0}, Actual length: {1}, Raw Response: {2}", responseObject.GetReportedDataLength(data), dataBuffer.Count, BitConverter.ToString(data)), LogLevel.Debug);
+          Logger.WriteToLog(String.Format("Response Invalid (has error response?) Expected length: {0}, Actual length: {1}, Raw Response: {2}", responseObject.GetReportedFullLength(data), dataBuffer.Count, BitConverter.ToString(data)), LogLevel.Debug);
+          dataBuffer.Clear();
           dataBuffer.Capacity = 0;
+          return;
         }
 
         //Wenn Datensatz verspätet empfangen wird, ignorieren
         if (cancellation == null || cancellation.IsCancellationRequested)
         {
-          Logger.WriteToLog("Response Timeout", LogLevel.Warn);
+          Logger.WriteToLog("Response Timeout", LogLevel.Warning);
           completionSource.TrySetCanceled();
           return;
         }
@@ -161,7 +163,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         }
         catch (Exception e)
         {
-          Logger.WriteToLog(e, LogLevel.Warn);
+          Logger.WriteToLog(e, LogLevel.Warning);
           if (retry < retryCount)
           {
             //Delay für aktuellen -- veränderbar

@@ -16,4 +16,11 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
     /// <returns></returns>
     byte[] GetCommandBytes();
   }
+
+  /// <summary>
+  /// Ein Command, dessen Antwort vom Typ T ist
+  /// </summary>
+  public interface IZenmebexToolCommand<T> : IZenmebexToolCommand where T : IZenmebexToolResponse
+  {
+  }
 }

@@ -179,7 +179,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.DataWrapper
         /// Raises the property changed event
         /// </summary>
         /// <param name="propertyName">Name of the property.</param>
-        protected void RaisePropertyChanged(string propertyName)
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = "")
         {
             if (this.PropertyChanged != null)
             {
@@ -432,13 +432,13 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.DataWrapper
         /// <param name="propertyName">Name of the property.</param>
         /// <returns>The struct value a string value</returns>
         /// <exception cref="ArgumentOutOfRangeException">Only Ascii encoding supported</exception>
-        protected string GetString(EncodingType encoding = EncodingType.Ascii, [CallerMemberName] string propertyName = "")
+        protected string GetString(EncodingType encoding = EncodingType.ASCII, [CallerMemberName] string propertyName = "")
         {
             var data = this.Structure.GetValue(propertyName) as byte[];
 
             byte[] unicode;
 
-            if (encoding == EncodingType.Ascii)
+            if (encoding == EncodingType.ASCII)
             {
                 unicode = EncodingHelper.AsciiToUnicode(data);
             }
@@ -458,13 +458,13 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.DataWrapper
         /// <param name="propertyName">Name of the property.</param>
         /// <exception cref="ArgumentOutOfRangeException">Only Ascii encoding supported</exception>
         /// <exception cref="ArgumentException">the length of the appended string does not fit to the string in this structure</exception>
-        protected void SetString(string value, EncodingType encoding = EncodingType.Ascii, [CallerMemberName] string propertyName = "")
+        protected void SetString(string value, EncodingType encoding = EncodingType.ASCII, [CallerMemberName] string propertyName = "")
         {
             var unicode = Encoding.Unicode.GetBytes(value);
 
             byte[] ascii;
 
-            if (encoding == EncodingType.Ascii)
+            if (encoding == EncodingType.ASCII)
             {
                 ascii = EncodingHelper.UnicodeToAscii(unicode);
             }

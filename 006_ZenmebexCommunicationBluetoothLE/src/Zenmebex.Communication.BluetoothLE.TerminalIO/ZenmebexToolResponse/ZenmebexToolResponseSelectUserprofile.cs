@@ -31,12 +31,12 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
                 throw new InvalidOperationException();
             }
 
-            if (data.Length == 13)
+            if (data.Length == 11)
             {
                 return 4;
             }
 
-            if (data.Length == 16)
+            if (data.Length == 14)
             {
                 return 7;
             }
@@ -50,7 +50,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
 
             this.UserProfileIndex = data[0];
 
-            var @string = EncodingHelper.GetString(data.Skip(1).Take(data.Length - 2).ToArray(), EncodingType.Ascii);
+            var @string = EncodingHelper.GetString(data.Skip(1).Take(data.Length - 2).ToArray(), EncodingType.ASCII);
 
             this.Success = @string.Equals("OK", StringComparison.OrdinalIgnoreCase);
         }

@@ -67,7 +67,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         private void Connection_OnDataReceived(object sender, byte[] e)
         {
             // tool info changed, so reset stored info
-            if (EncodingHelper.GetString(e).StartsWith(CommandIdentifier.TOOL_INFO_CHANGED))
+            if (EncodingHelper.GetString(e, EncodingType.ASCII).StartsWith(CommandIdentifier.TOOL_INFO_CHANGED))
             {
                 toolInfo = null;
                 OnNewOperationCompleted?.Invoke(this, EventArgs.Empty);
@@ -99,7 +99,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
             }
             catch (Exception e)
             {
-                Logger.WriteToLog(e, LogLevel.ERROR, ToString(), "Exception bubbled up", 71);
+                Logger.WriteToLog(e, LogLevel.Error, ToString(), "Exception bubbled up", 71);
                 throw;
             }
             finally
@@ -118,7 +118,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
             if (!responseSelectProfile.Success)
                 throw new Exception("Failed setting profile");
             // Set Profiles
-            profiles.SelectProfile(profile);
+            profiles?.SelectProfile(profile);
         }
 
 
@@ -153,7 +153,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
             }
             catch (Exception e)
             {
-                Logger.WriteToLog(e, LogLevel.ERROR, ToString(), "Exception bubbled up", 125);
+                Logger.WriteToLog(e, LogLevel.Error, ToString(), "Exception bubbled up", 125);
                 throw;
             }
             finally
@@ -203,7 +203,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
             }
             catch (Exception e)
             {
-                Logger.WriteToLog(e, LogLevel.ERROR, ToString(), "Exception bubbled up", 176);
+                Logger.WriteToLog(e, LogLevel.Error, ToString(), "Exception bubbled up", 176);
                 throw;
             }
             finally

@@ -5,6 +5,7 @@ namespace Zenmebex.Logging
         Critical = 1,
         Error = 2,
         Warning = 3,
-        Information = 4
+        Information = 4,
+        Debug = 5
     }
 }

@@ -160,11 +160,11 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.DataWrapper
 
         private void _information_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            Structure = Structure.SetValue(nameof(UserProfile.information), Information.Structure);
+            Structure = Structure.SetValue(nameof(UserProfile.Information), Information.Structure);
         }
         private void _parameter_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            Structure = Structure.SetValue(nameof(UserProfile.parameter), Parameter.Structure);
+            Structure = Structure.SetValue(nameof(UserProfile.Parameter), Parameter.Structure);
         }
     }
 }

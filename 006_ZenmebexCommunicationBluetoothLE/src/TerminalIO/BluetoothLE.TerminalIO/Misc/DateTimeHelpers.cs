@@ -29,7 +29,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         {
             string strInput;
             DateTime result;
-            if (input.All(x => x == 0) || !EncodingHelper.TryGetString(input, out strInput) || !DateTime.TryParseExact(strInput, "ddMMyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
+            if (input.All(x => x == 0) || !EncodingHelper.TryGetString(input, EncodingType.ASCII, out strInput) || !DateTime.TryParseExact(strInput, "ddMMyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
                 return null;
             return result;
         }
@@ -37,12 +37,12 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         {
             string strInput;
             DateTime result;
-            if (input.All(x => x == 0) || !EncodingHelper.TryGetString(input, out strInput) || !DateTime.TryParseExact(strInput, "HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
+            if (input.All(x => x == 0) || !EncodingHelper.TryGetString(input, EncodingType.ASCII, out strInput) || !DateTime.TryParseExact(strInput, "HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
                 return null;
             return result;
         }
 
-        public static DateTime? GetDateTimeFromDDMMYYhhmmss(byte[] dateBytes, byte[] timeBytes)
+        public static DateTime? GetDateTimeFromDDMMYYhhmmss(this byte[] dateBytes, byte[] timeBytes)
         {
             DateTime? date = GetDateFromDDMMYY(dateBytes);
             DateTime? time = GetTimeFromHHMMSS(timeBytes);

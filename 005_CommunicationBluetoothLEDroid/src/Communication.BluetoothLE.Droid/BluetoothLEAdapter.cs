@@ -72,8 +72,8 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             var tcs = new TaskCompletionSource<GattConnectionResult>();
 
             var cts = tcs.AddTimeout(10000);
-            EventHandler connected = (s, e) => tcs.TrySetResult(GattConnectionResult.Connected);
-            EventHandler disconnected = (s, e) => tcs.TrySetResult(GattConnectionResult.Disconnected);
+            EventHandler connected = (s, e) => tcs.TrySetResult(new GattConnectionResult(gatt));
+            EventHandler disconnected = (s, e) => tcs.TrySetResult(new GattConnectionResult(new[] { "Disconnected" }));
 
             gatt.OnConnected += connected;
             gatt.OnDisconnected += disconnected;

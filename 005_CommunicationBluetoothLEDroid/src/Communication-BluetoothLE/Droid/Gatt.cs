@@ -2,6 +2,7 @@ using Android.Bluetooth;
 using Android.Content;
 using Zenmebex.Logging;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Zenmebex.Communication.BluetoothLE.Droid
@@ -11,6 +12,7 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
         private BluetoothGatt _bluetoothGatt;
         private GattEventForwarder _callback;
         private bool _deviceConntectionEstablished;
+        private IEnumerable<IBluetoothLEService> _discoveredServices = new IBluetoothLEService[0];
 
         public Gatt()
         {
@@ -59,6 +61,11 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             CheckForConnection();
 
             _bluetoothGatt.DiscoverServices();
+        }
+
+        public IEnumerable<IBluetoothLEService> GetDiscoveredServices()
+        {
+            return _discoveredServices;
         }
 
         public void ReadCharacteristicValue(IBluetoothLECharacteristic characteristic)
@@ -141,6 +148,7 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
 
         private void HandleCallback(object sender, ServicesDiscoveredEventArgs e)
         {
+            _discoveredServices = e.Services;
             OnServicesDiscovered?.Invoke(this, e);
         }
 

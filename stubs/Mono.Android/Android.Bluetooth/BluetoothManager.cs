@@ -1,0 +1,8 @@
+// Stand-in for Xamarin.Android's Android.Bluetooth.BluetoothManager (Mono.Android).
+namespace Android.Bluetooth
+{
+    public class BluetoothManager : Java.Lang.Object
+    {
+        public BluetoothAdapter Adapter => BluetoothAdapter.DefaultAdapter;
+    }
+}

@@ -50,6 +50,8 @@ namespace IPress.Tests
 
         static async Task<(SimulatedPressTool, ZenmebexRemoteCutter)> ConnectNewToolAsync()
         {
+            _ = AppSession.Phone; // the app's adapter first (BluetoothLEManager is a singleton); the phone starts with Bluetooth off
+            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable();
             lock (phone)
             {
                 if (BluetoothLEManager.Instance == null)

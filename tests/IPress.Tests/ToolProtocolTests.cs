@@ -8,10 +8,11 @@ using Xunit;
 using Zenmebex.Communication.BluetoothLE;
 using Zenmebex.Communication.BluetoothLE.TerminalIO;
 using Zenmebex.Communication.BluetoothLE.TerminalIO.Commands;
-using Constants = Zenmebex.Communication.BluetoothLE.TerminalIO.Constants;
 
 namespace IPress.Tests
 {
+    using Constants = Zenmebex.Communication.BluetoothLE.TerminalIO.Constants;
+
     /// <summary>
     /// The tool protocol of 006 (frames, responses, data structures) over 004's connection, against a scripted GATT.
     /// </summary>

@@ -17,15 +17,14 @@ namespace IPress.Converters
         {
             switch ((BatteryLevel)value)
             {
-            case BatteryLevel.Charging:
-                return "ic_battery_charging.png";
-            case BatteryLevel.Full:
+            case BatteryLevel.Level80To100:
                 return "ic_battery_full.png";
-            case BatteryLevel.Quarter:
+            case BatteryLevel.Level0To20:
+            case BatteryLevel.Level20To40:
                 return "ic_battery_few.png";
-            case BatteryLevel.Half:
+            case BatteryLevel.Level40To60:
                 return "ic_battery_half.png";
-            case BatteryLevel.ThreeQuarter:
+            case BatteryLevel.Level60To80:
                 return "ic_battery_most.png";
             case BatteryLevel.Unknown:
                 break;

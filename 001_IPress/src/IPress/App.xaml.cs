@@ -34,6 +34,11 @@ namespace IPress
 		#region Fields
 
 		/// <summary>
+		/// The name of the settings file in the app's private files.
+		/// </summary>
+		public const string SETTINGS_FILE_NAME = "settings.xml";
+
+		/// <summary>
 		/// The layout page hosting the application views.
 		/// </summary>
 		private static LayoutPage LayoutPage;
@@ -47,6 +52,7 @@ namespace IPress
 		/// </summary>
 		public App()
 		{
+			this.InitializeComponent();
 			this.InitializeContainer();
 
 			// Get the settings
@@ -220,6 +226,17 @@ namespace IPress
 
 				// Open brand selection page
 				this.DisplayBrandSelectionPage();
+			}
+		}
+
+		/// <summary>
+		/// Displays the layout page again when the application is created anew.
+		/// </summary>
+		private void DisplayMainPage()
+		{
+			if (LayoutPage != null)
+			{
+				MainPage = LayoutPage;
 			}
 		}
 
@@ -410,7 +427,7 @@ namespace IPress
 		{
 			return await SysIPressMethods.Instance.ShowOkCancelMessageAsync(
 				message,
-				IPress.Resources.Resources.Ok,
+				IPress.Resources.Resources.OK,
 				IPress.Resources.Resources.Cancel );
 		}
 

@@ -2,8 +2,19 @@ using System;
 
 namespace IPress
 {
+    public interface IExceptionHandler
+    {
+        void Register(IFileHandling fileHandler);
+
+        string GetLogFile();
+
+        void DeleteLogFile();
+    }
+
     public abstract partial class ExceptionHandler : IExceptionHandler
     {
+        private const string LogFile = "exceptions.log";
+
         private IFileHandling fileHandler;
 
 		protected abstract void RegisterInternal();

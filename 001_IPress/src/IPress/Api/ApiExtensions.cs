@@ -13,7 +13,7 @@ namespace IPress
         {
             switch (state)
             {
-                case ProjectState.Active:
+                case ProjectState.Open:
                     return ProjectStatus.Active;
                 case ProjectState.Paused:
                     return ProjectStatus.Paused;

@@ -38,6 +38,7 @@ namespace IPress.Models
 					_Zenmebex = new BrandDefinition()
 					{
 						BrandName = "Zenmebex",
+						CSSPath = "Zenmebex.xaml",
 						Resources = new Dictionary<string, object>()
 						{
 							["baseBackgroundColor"] = "",
@@ -89,6 +90,7 @@ namespace IPress.Models
 					_Milalio = new BrandDefinition()
 					{
 						BrandName = "Milalio",
+						CSSPath = "Milalio.xaml",
 						Resources = new Dictionary<string, object>()
 						{
 							["baseBackgroundColor"] = "",
@@ -134,5 +136,7 @@ namespace IPress.Models
 		public IReadOnlyDictionary<string, object> Resources { get; set; }
 
 		public string BrandName { get; set; }
+
+		public string CSSPath { get; set; }
 	}
 }

@@ -129,6 +129,15 @@ namespace IPress.Resources {
         }
         
         /// <summary>
+        ///   Sucht eine lokalisierte Zeichenfolge, die Das Projekt ist nicht abgeschlossen. ähnelt.
+        /// </summary>
+        public static string ExceptionIncompleteProject {
+            get {
+                return ResourceManager.GetString("ExceptionIncompleteProject", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Sucht eine lokalisierte Zeichenfolge, die h ähnelt.
         /// </summary>
         public static string Hrs {
@@ -291,6 +300,15 @@ namespace IPress.Resources {
         }
         
         /// <summary>
+        ///   Sucht eine lokalisierte Zeichenfolge, die Servicebericht ähnelt.
+        /// </summary>
+        public static string ServiceReport {
+            get {
+                return ResourceManager.GetString("ServiceReport", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Sucht eine lokalisierte Zeichenfolge, die Unterschrift Mitarbeiter ähnelt.
         /// </summary>
         public static string SignatureEmployee {
@@ -305,6 +323,15 @@ namespace IPress.Resources {
         public static string StartTime {
             get {
                 return ResourceManager.GetString("StartTime", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Sucht eine lokalisierte Zeichenfolge, die Ort, Datum ähnelt.
+        /// </summary>
+        public static string TestPlaceDate {
+            get {
+                return ResourceManager.GetString("TestPlaceDate", resourceCulture);
             }
         }
         

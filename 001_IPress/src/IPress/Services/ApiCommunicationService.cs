@@ -130,25 +130,19 @@ namespace IPress.Services
         {
             var dto = operations.Select(o => new Zenmebex.API.DataTransferObjects.Zenmebex.V1.CreateToolOperationForProjectStepDto
             {
-                ToolOperationNumber = o.ToolOperationNumber,
+                ToolTotalCounter = o.TotalCounter,
 
-                OperationDate = o.OperationDateTime,
-                OperationParameter = ph(o.ToolOperationParameter),
-                OperationValue = ph(o.ToolOperationValue),
+                OperationDate = o.OperationDate.HasValue ? new DateTimeOffset(o.OperationDate.Value).ToUnixTimeSeconds() : 0,
+                Temperature = o.Temperature,
+                Pressure = ph(o.Pressure ?? double.NaN),
 
-                ServiceIntervalBegin = o.LastServiceIntervalTime,
-                ToolServiceDateUntilOperation = o.LastToolServiceDateTime,
+                TotalOperatingTime = o.Samples,
+                BatteryVoltageMain = o.BatteryVoltageMain,
 
-                TotalOperationDuration = o.OperationTime,
+                TotalCurrentConsumption = ph(o.CurrentConsumption ?? double.NaN),
 
-                ShutdownCode = o.TerminationCode,
-                ShutdownMessage = o.TerminationText,
-                ShutdownAdditionalData = o.TerminationData,
-
-                SmartAssistantCurrent = ph(o.SATargetCurrent),
-                SmartAssistantDuration = o.SATargetCurrentDuration,
-                SmartAssistantRetracting = ph(o.SACarriageStrokeReversal),
-                SmartAssistantDurationRetracting = o.SACarriageStrokeReversalDuration
+                OperationStopId = o.OperationStopId,
+                OperationInfoId = o.OperationInfoId
             });
             return await _authenticationManager.HttpPostAuthenticatedAsync($"projects/{projectId}/steps/operations", dto.ToArray());
         }

@@ -10,5 +10,10 @@ namespace IPress.Views
         {
             InitializeComponent();
         }
+
+        public DataPrivacyView(string url) : this()
+        {
+            urlLabel.Text = url;
+        }
     }
 }

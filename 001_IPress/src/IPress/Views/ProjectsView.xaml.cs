@@ -35,7 +35,7 @@ namespace IPress.Views
             {
                 string text = project.ProjectName + "\n" + project.CreationDate.Value.ToShortDateString();
 
-                if (project.ProjectState == ProjectState.Active)
+                if (project.ProjectState == ProjectState.Open)
                 {
                     text += Environment.NewLine + project.OpenProjectStep.ToolSerialNumber;
                 }
@@ -45,7 +45,7 @@ namespace IPress.Views
                     Text = text,
                     Command = viewModel.GoToProjectCommand,
                     CommandParameter = project,
-                    Style = (project.ProjectState == ProjectState.Active) ? (Style)Application.Current.Resources["projectButtonActive"] : (project.ProjectState == ProjectState.Paused) ? (Style)Application.Current.Resources["projectButtonPaused"] : (Style)Application.Current.Resources["projectButtonClosed"]
+                    Style = (project.ProjectState == ProjectState.Open) ? (Style)Application.Current.Resources["projectButtonActive"] : (project.ProjectState == ProjectState.Paused) ? (Style)Application.Current.Resources["projectButtonPaused"] : (Style)Application.Current.Resources["projectButtonClosed"]
                 };
 
                 container.Children.Add(projectButton);

@@ -2,6 +2,7 @@ using IPress.Models;
 using IPress.Services;
 using IPress.Views;
 using Zenmebex.API.DataTransferObjects.Zenmebex.V1;
+using Zenmebex.API.DataTransferObjects.Zenmebex.V1.Helper;
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
@@ -105,7 +106,7 @@ namespace IPress.ViewModels
             if (projects.Result == HttpResult.Success)
             {
                 //set check for latest project
-                var lastIndex = Array.IndexOf(projects.Content, projects.Content.LastOrDefault(p => !p.DateClosed.HasValue));
+                var lastIndex = Array.IndexOf(projects.Content, projects.Content.LastOrDefault(p => !p.ClosingDate.HasValue));
                 if (lastIndex > -1)
                 {
                     projects.Content[lastIndex].IsLastProject = true;
@@ -116,8 +117,8 @@ namespace IPress.ViewModels
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     //first, fill all projects in incomplete-pause list
-                    var pausedProjects = projects.Content.Where(p => p.DateClosed.HasValue == false && p.DatePaused.HasValue == true)
-                        .OrderByDescending(p => p.DatePaused);
+                    var pausedProjects = projects.Content.Where(p => p.ClosingDate.HasValue == false && p.ProjectState == ProjectState.Paused)
+                        .OrderByDescending(p => p.CreationDate);
 
                     foreach (var project in pausedProjects)
                     {
@@ -125,8 +126,8 @@ namespace IPress.ViewModels
                     }
 
                     //then, fill all incompleted and not-paused projects in active list
-                    var activeProjects = projects.Content.Where(p => p.DateClosed.HasValue == false && p.DatePaused.HasValue == false)
-                        .OrderByDescending(p => p.ModifiedOn ?? p.DateCreated);
+                    var activeProjects = projects.Content.Where(p => p.ClosingDate.HasValue == false && p.ProjectState != ProjectState.Paused)
+                        .OrderByDescending(p => p.CreationDate);
 
                     foreach (var project in activeProjects)
                     {
@@ -138,8 +139,8 @@ namespace IPress.ViewModels
                     }
 
                     //then, fill all complete projects in close list
-                    var closedProjects = projects.Content.Where(p => p.DateClosed.HasValue == true)
-                        .OrderByDescending(p => p.DateClosed);
+                    var closedProjects = projects.Content.Where(p => p.ClosingDate.HasValue == true)
+                        .OrderByDescending(p => p.ClosingDate);
 
                     foreach (var project in closedProjects)
                     {

@@ -45,7 +45,7 @@ namespace IPress.ViewModels
             {
                 try
                 {
-                    var page = new RegistrationPrivacyView();
+                    var page = new DataPrivacyView(_privacyPolicyUri?.ToString());
                     Navigate(page);
                 }
                 catch (Exception)
@@ -57,8 +57,7 @@ namespace IPress.ViewModels
             {
                 try
                 {
-                    var page = new RegistrationTermsOfUseView();
-                    Navigate(page);
+                    IsTermsOfUseDialogVisible = true;
                 }
                 catch (Exception)
                 {

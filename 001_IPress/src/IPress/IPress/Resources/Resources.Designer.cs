@@ -526,6 +526,12 @@ namespace IPress.Resources {
             }
         }
         
+        public static string ErrorCouldNotUpdateUserData {
+            get {
+                return ResourceManager.GetString("ErrorCouldNotUpdateUserData", resourceCulture);
+            }
+        }
+        
         public static string ErrorEnterAcceptTermsOfUseAndDataPrivacy {
             get {
                 return ResourceManager.GetString("ErrorEnterAcceptTermsOfUseAndDataPrivacy", resourceCulture);
@@ -661,6 +667,12 @@ namespace IPress.Resources {
         public static string FailedToUnlock {
             get {
                 return ResourceManager.GetString("FailedToUnlock", resourceCulture);
+            }
+        }
+        
+        public static string FailedToWriteTooldata {
+            get {
+                return ResourceManager.GetString("FailedToWriteTooldata", resourceCulture);
             }
         }
         
@@ -1342,6 +1354,12 @@ namespace IPress.Resources {
             }
         }
         
+        public static string SuccessMyAccountDataUpdated {
+            get {
+                return ResourceManager.GetString("SuccessMyAccountDataUpdated", resourceCulture);
+            }
+        }
+        
         public static string TextConfirmedPrivacyPolicy {
             get {
                 return ResourceManager.GetString("TextConfirmedPrivacyPolicy", resourceCulture);
@@ -1381,6 +1399,12 @@ namespace IPress.Resources {
         public static string TextIRegisterNewsletter {
             get {
                 return ResourceManager.GetString("TextIRegisterNewsletter", resourceCulture);
+            }
+        }
+        
+        public static string TextNotConnected {
+            get {
+                return ResourceManager.GetString("TextNotConnected", resourceCulture);
             }
         }
         

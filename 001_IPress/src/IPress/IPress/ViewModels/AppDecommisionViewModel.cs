@@ -2,7 +2,6 @@ using System.Windows.Input;
 using IPress.BaseFunction;
 using IPress.Helpers;
 using IPress.Services;
-using IPress.Style.Controls;
 using Xamarin.Forms;
 
 namespace IPress.ViewModels

@@ -24,6 +24,7 @@ namespace IPress.ViewModels
         public AppSettingsViewModel(SettingsService settingsService, AuthenticationService authService, ToolCommunicationService toolService)
             : base(toolService)
         {
+            this.settingsService = settingsService;
             var settings = settingsService.GetSettings();
             languages = Constants.AvailableCultures;
             pressureUnits = System.Enum.GetValues(typeof(PressureUnit)).Cast<PressureUnit>();

@@ -47,6 +47,7 @@ namespace IPress.ViewModels
             App.ApplyBranding(brand);
             saveBrand(brand);
             GoBackToRoot();
+            Application.Current.MainPage.Navigation.PopModalAsync();
         }
 
         private void saveBrand(BrandDefinition brand)

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using IPress.Services;
-using IPress.Style.Controls;
 using Zenmebex.Communication.BluetoothLE;
 
 namespace IPress.ViewModels

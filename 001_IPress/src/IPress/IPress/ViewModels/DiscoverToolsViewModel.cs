@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using IPress.Services;
-using IPress.Style.Controls;
 using IPress.Views;
 using Zenmebex.Communication.BluetoothLE;
 using Zenmebex.Logging;
@@ -74,7 +73,7 @@ namespace IPress.ViewModels
                 IsDiscovering = true;
                 try
                 {
-                    await BluetoothLEManager.Instance.StartDiscoveringAsync(new string[] { BluetoothService.ServiceGUID });
+                    await BluetoothLEManager.Instance.StartDiscoveringAsync(new string[] { Zenmebex.Communication.BluetoothLE.TerminalIO.Constants.TerminalIOGattServiceUuid });
                 }
                 catch (Exception ex)
                 {

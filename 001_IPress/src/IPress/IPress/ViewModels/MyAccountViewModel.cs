@@ -4,6 +4,7 @@ using System.Windows.Input;
 using IPress.Resources;
 using IPress.Services;
 using Xamarin.Forms;
+using static IPress.Toast;
 
 namespace IPress.ViewModels
 {

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Windows.Input;
 using Zenmebex.Logging;
-using PdfSharpSt.Pdf;
+using PdfSharpCore.Pdf;
 using System.IO;
 using IPress.Helpers;
 
@@ -240,7 +240,7 @@ namespace IPress.ViewModels
             if (parameter is ProjectOperation po)
             {
                 var editPage = new ToolOperationEditView(ProjectStatus == ProjectStatus.Closed, ProjectId.Value, po.ToolSerialNumber, po);
-                Navigate(editPage, animated: false);
+                Navigate(editPage, false);
             }
         }
 
@@ -459,7 +459,7 @@ namespace IPress.ViewModels
 
             UserName = projectInfos.UserName;
             InputProjectName = ProjectName = projectInfos.ProjectName;
-            LastToolName = projectInfos.ProjectSteps.SingleOrDefault(x => x.User == $"{_authService.CurrentUserFirstName} {_authService.CurrentUserLastName}")?.ToolSerialNumber;
+            LastToolName = projectInfos.ProjectSteps.LastOrDefault(x => x.UserName == _authService.CurrentUserName)?.ToolSerialNumber;
 
             StartDate = projectInfos.CreationDate;
             EndDate = projectInfos.ClosingDate;

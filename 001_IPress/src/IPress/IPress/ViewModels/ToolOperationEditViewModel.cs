@@ -77,7 +77,7 @@ namespace IPress.ViewModels
                 ).GetAwaiter().GetResult();
             IsLoading = false;
 
-            if (response.Result != HttpResultTypes.Success)
+            if (response.Result != HttpResult.Success)
                 App.ShowDialog(DialogType.Error, Resources.Resources.ErrorContactingServer);
         }
     }

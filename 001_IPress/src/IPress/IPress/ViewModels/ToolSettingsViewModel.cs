@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Windows.Input;
 using IPress.Resources;
+using IPress.Services;
 
 namespace IPress.ViewModels
 {
@@ -70,8 +71,8 @@ namespace IPress.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.WriteToLog(Resources.Resources.FailedToWriteTooldata, messageSender: GetType().FullName);
-                Logger.WriteToLog(ex, messageSender: GetType().FullName);
+                Logger.WriteToLog(Resources.Resources.FailedToWriteTooldata, sourceFilePath: GetType().FullName);
+                Logger.WriteToLog(ex, sourceFilePath: GetType().FullName);
                 App.ShowDialog(DialogType.Error, Resources.Resources.FailedToWriteTooldata);
             }
             IsLoading = false;
@@ -90,8 +91,8 @@ namespace IPress.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.WriteToLog(Resources.Resources.FailedToReadDeviceData, messageSender: GetType().FullName);
-                Logger.WriteToLog(ex, messageSender: GetType().FullName);
+                Logger.WriteToLog(Resources.Resources.FailedToReadDeviceData, sourceFilePath: GetType().FullName);
+                Logger.WriteToLog(ex, sourceFilePath: GetType().FullName);
                 App.ShowDialog(DialogType.Error, Resources.Resources.FailedToReadDeviceData);
                 GoBack();
             }

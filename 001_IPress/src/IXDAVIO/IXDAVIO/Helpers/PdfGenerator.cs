@@ -1,10 +1,10 @@
 using IPress.Resources;
 using Zenmebex.API.DataTransferObjects.Zenmebex.V1;
 using Zenmebex.API.DataTransferObjects.Zenmebex.V1.Helper;
-using PdfSharpSt;
-using PdfSharpSt.Drawing;
-using PdfSharpSt.Drawing.Layout;
-using PdfSharpSt.Pdf;
+using PdfSharpCore;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Drawing.Layout;
+using PdfSharpCore.Pdf;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,7 +75,7 @@ namespace IPress.Helpers
         private static readonly string meiryoFont = "Meiryo";
         public static PdfDocument CreateServiceReport(FullProjectDto projectData)
         {
-            if (projectData.ProjectState != ProjectState.Completed)
+            if (projectData.ProjectState != ProjectState.Closed)
                 throw new Exception(ProjectProtocolResources.ExceptionIncompleteProject);
             var cultures = App.GetCurrentCulture();
             var fontFamilyOfRequestedCulture = cultures.TwoLetterISOLanguageName == "ja" ? PdfGenerator.meiryoFont : PdfGenerator.robotoFont;
@@ -102,21 +102,21 @@ namespace IPress.Helpers
                                 .ProjectSteps
                                 .Select(step => new StructProjectStep()
                                 {
-                                    serialDevice = step.TransportUnitSerial ?? string.Empty,
-                                    articleNumber = step.TransportUnitArticleNumber ?? string.Empty,
-                                    serviceDate = step.CreationDate,
-                                    NumberPressuresReached = step.PressureIsReached ?? 0,
-                                    toolOperationIllegal = (step.PressureIsReached ?? 0) + (step.PressureNotIsReached ?? 0),
-                                    NumberPressuresNotReached = step.PressureNotIsReached ?? 0,
-                                    totalOperatons = step.OperationCount ?? 0,
+                                    serialDevice = step.ToolSerialNumber ?? string.Empty,
+                                    articleNumber = step.ToolCategory ?? string.Empty,
+                                    serviceDate = step.LastServiceDate ?? default(DateTime),
+                                    NumberPressuresReached = step.Operations.Count(o => o.OperationResult == 0),
+                                    toolOperationIllegal = step.Operations.Count,
+                                    NumberPressuresNotReached = step.Operations.Count(o => o.OperationResult != 0),
+                                    totalOperatons = step.Operations.Count,
 
-                                    structProjectStepDatas = step.ToolOperationData
-                                                            .Where(t => t != null && t.ToolArticleNumber != null && t.ToolConformity != null)
+                                    structProjectStepDatas = step.Operations
+                                                            .Where(t => t != null)
                                                             .Select(tod => new StructProjectStepData()
                                                             {
-                                                                buttonpressure = tod.PressureMeasured,
-                                                                buttonpresstime = tod.TimeMeasured,
-                                                                comment = tod.Comment
+                                                                buttonpressure = tod.Pressure,
+                                                                buttonpresstime = tod.OperationDate,
+                                                                comment = tod.ToolOperationComment
                                                             }).ToArray()
                                 }).ToArray()
             };
@@ -140,7 +140,7 @@ namespace IPress.Helpers
                 XGraphics gfx = XGraphics.FromPdfPage(page);
                 pageLineCount.Add(gfx);
 
-                XTextFormatter textFormatter = new XTextFormatter(gfx);
+                XTextFormatterEx textFormatter = new XTextFormatterEx(gfx);
 
                 XSize pageSize = gfx.PageSize;
 
@@ -236,7 +236,7 @@ namespace IPress.Helpers
                         PdfPage pagenew = document.AddPage();
                         pagenew.Size = PageSize.A4;
                         gfx = XGraphics.FromPdfPage(pagenew);
-                        XTextFormatter textFormattertool = new XTextFormatter(gfx);
+                        XTextFormatterEx textFormattertool = new XTextFormatterEx(gfx);
                         pageLineCount.Add(gfx);
                         posY = DrawHeader(gfx, projectData, false, currentDateTime, document, stream);
                     }
@@ -248,7 +248,7 @@ namespace IPress.Helpers
                     PdfPage pageTotal = document.AddPage();
                     pageTotal.Size = PageSize.A4;
                     gfx = XGraphics.FromPdfPage(pageTotal);
-                    XTextFormatter textFormattertool = new XTextFormatter(gfx);
+                    XTextFormatterEx textFormattertool = new XTextFormatterEx(gfx);
                     pageLineCount.Add(gfx);
                     posY = DrawHeader(gfx, projectData, false, currentDateTime, document, stream);
                 }
@@ -281,7 +281,7 @@ namespace IPress.Helpers
                     page.Size = PageSize.A4;
                     gfx = XGraphics.FromPdfPage(page);
                     pageLineCount.Add(gfx);
-                    textFormatter = new XTextFormatter(gfx);
+                    textFormatter = new XTextFormatterEx(gfx);
 
                     posY = DrawHeader(gfx, projectData, true, currentDateTime, document, stream);
                     posY = DrawTableToolHeader(gfx, posY);
@@ -313,7 +313,7 @@ namespace IPress.Helpers
             double widthHalf = tableWidth / 2;
             double paddingPad = gfx.PageSize.Height * 0.00178148148148148;
 
-            var tableTextFormatter = new XTextFormatter(gfx);
+            var tableTextFormatter = new XTextFormatterEx(gfx);
 
             gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(236, 236, 236)), new XRect(paddingLeft, posY, tableWidth, height));
             tableTextFormatter.DrawString(
@@ -404,7 +404,7 @@ namespace IPress.Helpers
             double contentWidth = gfx.PageSize.Width - paddingLeft * 2;
             double padding = gfx.PageSize.Height * 0.008718395;
 
-            var headerTextFormatter = new XTextFormatter(gfx);
+            var headerTextFormatter = new XTextFormatterEx(gfx);
 
             if (isAttachment)
             {
@@ -425,7 +425,7 @@ namespace IPress.Helpers
                     XStringFormats.TopLeft);
             }
 
-            XImage logo = XImage.FromStream(stream, document);
+            XImage logo = XImage.FromStream(() => { var copy = new MemoryStream(); stream.Position = 0; stream.CopyTo(copy); copy.Position = 0; return copy; });
             gfx.DrawImage(logo, new XPoint(gfx.PageSize.Width * 0.69, posY));
 
             headerTextFormatter.DrawString(
@@ -544,7 +544,7 @@ namespace IPress.Helpers
                 paddingLeft + padding + widthRowTextData[0] + widthRowTextData[1] + widthRowTextData[2]
             };
 
-            var tableTextFormatter = new XTextFormatter(gfx);
+            var tableTextFormatter = new XTextFormatterEx(gfx);
 
             gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(236, 236, 236)), new XRect(paddingLeft, posY, contentWidth, height));
             tableTextFormatter.DrawString(
@@ -634,7 +634,7 @@ namespace IPress.Helpers
                     paddingLeft + padding + widthRowTextData[0] + widthRowTextData[1] + widthRowTextData[2]
             };
 
-            var tableTextFormatter = new XTextFormatter(gfx);
+            var tableTextFormatter = new XTextFormatterEx(gfx);
 
             gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(236, 236, 236)), new XRect(paddingLeft, posY, contentWidth, height));
             tableTextFormatter.DrawString(
@@ -747,7 +747,7 @@ namespace IPress.Helpers
             double padding = gfx.PageSize.Height * 0.008718395;
             double height = gfx.PageSize.Height * 0.1595;
 
-            var tableTextFormatter = new XTextFormatter(gfx);
+            var tableTextFormatter = new XTextFormatterEx(gfx);
 
             gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(236, 236, 236)), new XRect(paddingLeft, posY, contentWidth, height));
             tableTextFormatter.DrawString(
@@ -808,7 +808,7 @@ namespace IPress.Helpers
 
         private static double GetToolTableEndPosition(XRect rect, XGraphics gfx, int row)
         {
-            var dyntable = new XTextFormatter(gfx);
+            var dyntable = new XTextFormatterEx(gfx);
             double lineHeight = gfx.MeasureString("F", PdfGenerator.fontPageNumber).Height;
             double textHeightRow = (rect.Y + (row + 1) * lineHeight);
             return textHeightRow;
@@ -821,7 +821,7 @@ namespace IPress.Helpers
                 PdfPage page = document.AddPage();
                 page.Size = PageSize.A4;
                 XGraphics gfx = XGraphics.FromPdfPage(page);
-                XTextFormatter textFormatter = new XTextFormatter(gfx);
+                XTextFormatterEx textFormatter = new XTextFormatterEx(gfx);
                 return pos + gfx.MeasureString(ProjectProtocolResources.TestPlaceDate, font).Height * (count);
             }
         }
@@ -844,7 +844,7 @@ namespace IPress.Helpers
             double numberRight = x + padding + datacapturedWidth;
             double pressureRight = numberRight + padding * 3 + buttonPressStringWidth;
 
-            var tableTextFormatter = new XTextFormatter(gfx);
+            var tableTextFormatter = new XTextFormatterEx(gfx);
             gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(236, 236, 236)), new XRect(x, posY, width, height));
             posY = posY + (gfx.MeasureString(ProjectProtocolResources.TestPlaceDate, PdfGenerator.fontCellTable).Height) * 0.2;
             tableTextFormatter.DrawString(

@@ -145,13 +145,13 @@ namespace IPress.ViewModels
 
         private void OnConnectTool()
         {
-            var view = new LoginToolView();
+            var view = new DiscoverToolsView();
             Navigate(view, false);
         }
 
         private void OnShowToolInfo()
         {
-            var view = new ToolInfoView();
+            var view = new ToolInformationView();
             Navigate(view, false);
         }
 

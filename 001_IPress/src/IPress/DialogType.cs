@@ -1,0 +1,8 @@
+namespace IPress
+{
+	public enum DialogType
+	{
+		Information,
+		Error
+	}
+}

@@ -1,0 +1,11 @@
+namespace IPress.Models
+{
+	public enum HttpResult
+	{
+		Success,
+		Ok = Success,
+		Failed,
+		Unauthorized,
+		LoginRequested
+	}
+}

@@ -1,0 +1,8 @@
+namespace IPress.Models
+{
+	public enum PressureUnit
+	{
+		Bar,
+		Psi
+	}
+}

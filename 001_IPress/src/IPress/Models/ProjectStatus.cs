@@ -1,0 +1,11 @@
+namespace IPress.Models
+{
+	public enum ProjectStatus
+	{
+		Undefined = 0,
+		New,
+		Active,
+		Paused,
+		Closed
+	}
+}

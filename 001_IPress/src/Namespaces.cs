@@ -1,0 +1,4 @@
+// Namespaces named in usings; nothing from them is used.
+namespace IPress.BaseFunction
+{
+}

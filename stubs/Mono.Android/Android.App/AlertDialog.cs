@@ -21,9 +21,6 @@ namespace Android.App
 
         public string Message { get; private set; }
 
-        /// <summary>Whether the back button cancels the dialog.</summary>
-        public bool Cancelable { get; private set; } = true;
-
         public bool IsShowing { get; private set; }
 
         /// <summary>Stand-in only: the text of the button (null when the dialog has none).</summary>
@@ -79,12 +76,6 @@ namespace Android.App
             public Builder SetMessage(string message)
             {
                 dialog.Message = message;
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                dialog.Cancelable = cancelable;
                 return this;
             }
 

@@ -1,4 +1,4 @@
-// Stand-in only (no Android counterpart): the phone's system UI and launcher, handed to the host. Android's dialogs,
+// Stand-in for Android's system UI and launcher (no Android type of this name), handed to the host. Android's dialogs,
 // permission requests, started activities and toasts go to DeviceScreen.Host on the main thread (Xamarin.Forms' queue);
 // the host answers through Press/Cancel on the dialog, AnswerPermissions and SetActivityResult, and drives the activity's
 // lifecycle through Launch, Sleep and Resume as Android does.

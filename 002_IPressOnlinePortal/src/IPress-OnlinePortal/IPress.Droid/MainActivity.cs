@@ -12,7 +12,7 @@ using N = Android.Content;
 using AppResources = IPress.Resources.Resources;
 using System;
 using System.Diagnostics;
-using PdfSharpSt.Fonts;
+using PdfSharpCore.Fonts;
 
 namespace IPress.Droid
 {
@@ -36,6 +36,7 @@ namespace IPress.Droid
 		#region protected method overrides
 		protected override void OnCreate(Bundle bundle)
         {
+            Zenmebex.Logging.DebugLogger.Init(Zenmebex.Logging.LogLevel.Debug);
             TabLayoutResource = Resource.Layout.Tabbar;
             ToolbarResource = Resource.Layout.Toolbar;
 
@@ -68,7 +69,7 @@ namespace IPress.Droid
             }
             catch (Exception e)
             {
-                Zenmebex.Logging.Logger.WriteToLog(e, src: nameof(MainActivity), funcName: nameof(OnCreate), line: 54);
+                Zenmebex.Logging.Logger.WriteToLog(e, sourceFilePath: nameof(MainActivity), memberName: nameof(OnCreate), sourceLineNumber: 54);
                 throw e;
             }
         }

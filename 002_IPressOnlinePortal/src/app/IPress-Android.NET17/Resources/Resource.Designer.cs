@@ -2,8 +2,12 @@
 
 namespace IPress.Droid
 {
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.2.0.93")]
 	public partial class Resource {
+		
+		public partial class Layout {
+			public static int Tabbar = 2131427328;
+			public static int Toolbar = 2131427329;
+		}
 		
 		public partial class Style {
 			static Style() {

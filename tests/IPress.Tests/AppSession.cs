@@ -85,7 +85,7 @@ namespace IPress.Tests
             return screen;
         }
 
-        /// <summary>Back to the home view (MainView): closes what Android shows over the app, presses back while the layout page
+        /// <summary>Back to the home view (MainView): closes what Android shows over the app (or opens the app again), presses back while the layout page
         /// can go back, picks the first brand on the brand selection page, taps start on the start view and "not now" on the
         /// decommission notice. Returns the screen.</summary>
         public static string Home()
@@ -96,6 +96,11 @@ namespace IPress.Tests
                 if (screen.StartsWith("dialog:") || screen.StartsWith("permission request:") || screen.StartsWith("request:") || screen.StartsWith("opened:"))
                 {
                     Do("back");
+                    continue;
+                }
+                if (screen.StartsWith("(IPress was closed"))
+                {
+                    Do("resume");
                     continue;
                 }
                 if (Phone.OnMainThread(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.Count > 0))
@@ -114,6 +119,24 @@ namespace IPress.Tests
                     TapText(IPress.Resources.Resources.Start);
             }
             throw new Xunit.Sdk.XunitException("The home view was not reached:" + Environment.NewLine + Phone.Screen);
+        }
+
+        /// <summary>The test user's e-mail address and password (EnsureLoggedIn registers it the first time).</summary>
+        public const string UserEmail = "tester@example.com", UserPassword = "Tester-Pass1";
+
+        /// <summary>Logs the app in as the test user (unless it already is) through the app's own AuthenticationService,
+        /// registering the user at the API stand-in the first time; returns the service.</summary>
+        public static Services.AuthenticationService EnsureLoggedIn()
+        {
+            _ = Phone;
+            var auth = Autofac.ResolutionExtensions.Resolve<Services.AuthenticationService>(App.Container);
+            if (auth.IsLoggedIn && auth.CurrentUserName == UserEmail)
+                return auth;
+            if (!auth.TryLoginAsync(UserEmail, UserPassword).GetAwaiter().GetResult()
+                && !(auth.TryRegisterAsync(UserEmail, UserPassword, "Tess", "Tester", "ACME", "en", false).GetAwaiter().GetResult()
+                     && auth.TryLoginAsync(UserEmail, UserPassword).GetAwaiter().GetResult()))
+                throw new Xunit.Sdk.XunitException("The test user could not log in.");
+            return auth;
         }
     }
 }

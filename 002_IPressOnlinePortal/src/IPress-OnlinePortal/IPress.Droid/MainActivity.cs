@@ -45,6 +45,7 @@ namespace IPress.Droid
             Instance = this;
 
 			Xamarin.Forms.Forms.Init(this, bundle);
+			Xamarin.Forms.DependencyService.Get<IExceptionHandler>().Register(Xamarin.Forms.DependencyService.Get<IFileHandling>());
 
 			if(BluetoothLEManager.Instance == null)
 			{

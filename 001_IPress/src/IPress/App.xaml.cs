@@ -237,6 +237,13 @@ namespace IPress
 			if (LayoutPage != null)
 			{
 				MainPage = LayoutPage;
+
+				// Apply the saved brand's design to the application created anew
+				var brand = BrandDefinition.AvailableBrands.FirstOrDefault( b => b.BrandName == Container.Resolve<SettingsService>().GetSettings().BrandName );
+				if (brand != null)
+				{
+					ApplyBranding( brand );
+				}
 			}
 		}
 

@@ -47,10 +47,10 @@ namespace IPress.ViewModels
         {
             base.OnAppearing();
             Boolean test = CheckTimeToShowCelebrationIPress4Pro();
-            if (test == true) { 
+            if (test == true && AppDecommissionUtils.isDecommissionDeadlineReached()) { 
                NumberTillShowStartPage();
                 Device.BeginInvokeOnMainThread(() => {
-                OnContinueClicked();
+                Navigate(new AppDecommissionView());
                  });
 
         }

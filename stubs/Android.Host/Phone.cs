@@ -72,6 +72,9 @@ namespace Android.Host
         {
             if (current != null)
                 throw new InvalidOperationException("The phone is already started.");
+            // A phone's runtime hands blocked background waits (the tiles' touch, the tool's requests) new threads at once.
+            ThreadPool.GetMinThreads(out int workers, out int ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 64), ports);
             var api = ApiServer.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("IPRESS_API_ADDRESS", api.Address);
             DeviceScreen.FilesPath = Directory.CreateDirectory(filesDir).FullName;

@@ -41,8 +41,8 @@ namespace ZenmebexApi
         // Tool series by the leading letters of a serial number; "" is the default.
         private static readonly Dictionary<string, ToolDefinitionBaseDto> ToolSeries = new Dictionary<string, ToolDefinitionBaseDto>(StringComparer.OrdinalIgnoreCase)
         {
-            [""] = Series("ZENMEBEX iPress crimping tool", ToolType.Crimper, "100100", "2.4.0"),
-            ["ZC"] = Series("ZENMEBEX iPress crimping tool", ToolType.Crimper, "100100", "2.4.0"),
+            [""] = Series("ZENMEBEX iPress crimping tool", ToolType.Crimper, "100100", "2.5.0"),
+            ["ZC"] = Series("ZENMEBEX iPress crimping tool", ToolType.Crimper, "100100", "2.5.0"),
             ["ZK"] = Series("ZENMEBEX iPress cutting tool", ToolType.Cutter, "100200", "1.8.2"),
             ["ZP"] = Series("ZENMEBEX iPress punching tool", ToolType.Puncher, "100300", "1.5.0"),
         };

@@ -108,6 +108,12 @@ namespace IPress.Tests
                     Do("tap 1");
                     continue;
                 }
+                if (screen.StartsWith("(on top of"))
+                {
+                    // The modal page closed (in the background) after this screen was rendered: render again.
+                    Thread.Sleep(100);
+                    continue;
+                }
                 var view = Phone.OnMainThread(() => ViewModels.LayoutPageViewModel.Instance.CurrentView);
                 if (view is Views.MainView)
                     return screen;
@@ -119,6 +125,51 @@ namespace IPress.Tests
                     TapText(IPress.Resources.Resources.Start);
             }
             throw new Xunit.Sdk.XunitException("The home view was not reached:" + Environment.NewLine + Phone.Screen);
+        }
+
+        /// <summary>The tool the app is connected to (its ToolCommunicationService), or null.</summary>
+        public static Zenmebex.Communication.BluetoothLE.TerminalIO.ZenmebexTool ConnectedTool =>
+            Phone.OnMainThread(() => Autofac.ResolutionExtensions.Resolve<Services.ToolCommunicationService>(App.Container).ConnectedTool);
+
+        /// <summary>Connects the simulated tool with this serial number (Phone.Tools) as a user does, unless the app is connected to it:
+        /// home, disconnect another tool, connect, the help overlay, yes to turning Bluetooth on, the tool's button; then waits for the home
+        /// view showing the tool's type. Returns the home screen.</summary>
+        public static string ConnectTool(string serial)
+        {
+            var screen = Home();
+            if (ConnectedTool?.Name == "ZENMEBEX " + serial)
+                return screen;
+            DisconnectTool();
+            TapText(IPress.Resources.Resources.ButtonConnect);
+            WaitFor(IPress.Resources.Resources.WhatToDoText);
+            TapText(IPress.Resources.Resources.WhatToDoText);
+            for (var end = DateTime.UtcNow.AddSeconds(10); Phone.Items.All(i => i.Text != "ZENMEBEX " + serial); screen = Phone.Render())
+            {
+                if (Phone.Screen.StartsWith("request:"))
+                    Do("yes");
+                else if (DateTime.UtcNow > end)
+                    throw new Xunit.Sdk.XunitException($"ZENMEBEX {serial} was not found:{Environment.NewLine}{Phone.Screen}");
+                Thread.Sleep(50);
+            }
+            TapText("ZENMEBEX " + serial);
+            WaitFor(IPress.Resources.Resources.ButtonDisconnect);
+            return WaitFor(Phone.Tools.Single(t => t.Serial == serial).Type);
+        }
+
+        /// <summary>Disconnects the connected tool from the home view (if one is connected). Returns the home screen.</summary>
+        public static string DisconnectTool()
+        {
+            var screen = Home();
+            if (ConnectedTool == null)
+                return screen;
+            TapText(IPress.Resources.Resources.ButtonDisconnect);
+            for (var end = DateTime.UtcNow.AddSeconds(10); ConnectedTool != null || screen.IndexOf(IPress.Resources.Resources.ButtonDisconnect, StringComparison.OrdinalIgnoreCase) >= 0; Thread.Sleep(100))
+            {
+                if (DateTime.UtcNow > end)
+                    throw new Xunit.Sdk.XunitException("The tool did not disconnect:" + Environment.NewLine + screen);
+                screen = Phone.Render();
+            }
+            return screen;
         }
 
         /// <summary>The test user's e-mail address and password (EnsureLoggedIn registers it the first time).</summary>

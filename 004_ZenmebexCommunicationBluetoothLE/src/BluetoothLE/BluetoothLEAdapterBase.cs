@@ -7,7 +7,7 @@ namespace Zenmebex.Communication.BluetoothLE
     public abstract class BluetoothLEAdapterBase : IBluetoothLEAdapter
     {
         public bool IsBluetoothAvailable { get; protected set; }
-        public bool IsBluetoothEnabled { get; protected set; }
+        public virtual bool IsBluetoothEnabled { get; protected set; }
 
         protected abstract void StartDiscoveringInternal(IEnumerable<string> serviceUuids);
         protected abstract void StopDiscoveringInternal();

@@ -53,6 +53,11 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
         }
 
         /// <summary>
+        /// Gets whether Bluetooth is switched on now (the user may switch it off while the app runs).
+        /// </summary>
+        public override bool IsBluetoothEnabled { get => adapter != null && adapter.IsEnabled; protected set { } }
+
+        /// <summary>
         /// Must be called to initialize the <see cref="BluetoothLEAdapter"/> instance before it can be used.
         /// </summary>
         /// <param name="context">The <see cref="Android.Content.Context"/> of the application.</param>

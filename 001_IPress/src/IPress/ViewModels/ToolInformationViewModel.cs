@@ -429,6 +429,13 @@ namespace IPress.ViewModels
             BatteryLevel = toolInfo.BatteryLevel;
             SerialNumber = toolInfo.SerialNumber;
             FirmwareVersion = toolInfo.FirmwareVersion;
+            var toolDefinition = await apiService.GetToolDefinitionForSerialNumberAsync(SerialNumber);
+            if (toolDefinition.Result == HttpResult.Success && toolDefinition.Content.LatestFirmwareVersionForHardwareRevision?.Count > 0)
+            {
+                LatestFirmwareVersion = toolDefinition.Content.LatestFirmwareVersionForHardwareRevision.Values.OrderBy(_ => _, new Helpers.VersionStringComparer()).Last();
+                LatestFirmwareVersionLabel = string.Format(IPress.Resources.Resources.ButtonUpdateFirmwareToFormat, string.Empty).Trim();
+                IsNewFirmwareAvailable = new Helpers.VersionStringComparer().Compare(LatestFirmwareVersion, FirmwareVersion) > 0;
+            }
             TemperaturePcb = toolInfo.TemperaturePcb;
             TemperaturePcbMax = toolInfo.TemperaturePcbMax;
             TotalOperations = toolInfo.TotalOperations;

@@ -116,6 +116,10 @@ namespace IPress.ViewModels
                 //keep potential long-running requests on the worker thread (otherwise UI gets stuck)!
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    _pausedProjects.Clear();
+                    _activeProjects.Clear();
+                    _closedProjects.Clear();
+
                     //first, fill all projects in incomplete-pause list
                     var pausedProjects = projects.Content.Where(p => p.ClosingDate.HasValue == false && p.ProjectState == ProjectState.Paused)
                         .OrderByDescending(p => p.CreationDate);

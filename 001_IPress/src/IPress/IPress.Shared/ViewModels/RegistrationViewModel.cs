@@ -46,6 +46,7 @@ namespace IPress.ViewModels
                 try
                 {
                     var page = new DataPrivacyView(_privacyPolicyUri?.ToString());
+                    SetHistorySavingStatus(this, true);
                     Navigate(page);
                 }
                 catch (Exception)

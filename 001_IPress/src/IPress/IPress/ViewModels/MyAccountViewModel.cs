@@ -141,6 +141,7 @@ namespace IPress.ViewModels
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    IsLoadingInBackground = false;
                     if (updateResult.Result == Models.HttpResult.Success)
                     {
                         Toast.SendToast(Resources.Resources.SuccessMyAccountDataUpdated, ToastLongDuration);

@@ -223,6 +223,7 @@ namespace IPress.ViewModels
             if (!ProjectId.HasValue)
             {
                 InputProjectName = $"{_authService.CurrentUserName} {DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss")}";
+                ProjectStatus = ProjectStatus.New;
                 return;
             }
 
@@ -457,19 +458,31 @@ namespace IPress.ViewModels
 
             var projectInfos = response.Content;
 
+            OnPropertyChanged(nameof(ProjectId));
             UserName = projectInfos.UserName;
             InputProjectName = ProjectName = projectInfos.ProjectName;
             LastToolName = projectInfos.ProjectSteps.LastOrDefault(x => x.UserName == _authService.CurrentUserName)?.ToolSerialNumber;
 
             StartDate = projectInfos.CreationDate;
             EndDate = projectInfos.ClosingDate;
+            ProjectStatus = projectInfos.ProjectState.ToProjectStatus();
+            IsReadOnly = ProjectStatus == ProjectStatus.Closed;
+            InputComment = _comment = projectInfos.Comment ?? string.Empty;
+            _lastTotalOperations = projectInfos.ProjectSteps.LastOrDefault(x => !x.EndDate.HasValue)?.StartToolCounter;
             var operationsCount = projectInfos.ProjectSteps
                 .SelectMany(s => s.Operations)
                 .Count();
+            var operations = projectInfos.ProjectSteps
+                .SelectMany(s => s.Operations.Select(o => new { Operation = o, s.ToolSerialNumber }))
+                .Select((x, i) => new ProjectOperation(x.Operation, x.ToolSerialNumber, i + 1))
+                .ToList();
 
             Device.BeginInvokeOnMainThread(() =>
             {
                 OperationsCount = operationsCount;
+                OperationsOkCount = operations.Count(o => o.IsOperationSuccessful());
+                OperationsNotOkCount = operationsCount - OperationsOkCount;
+                Operations = new ObservableCollection<ProjectOperation>(operations);
             });
         }
 

@@ -69,12 +69,12 @@ namespace IPress.ViewModels
                 return;
 
             IsLoading = true;
-            var response = _apiService.EditProjectStepOperationAsync(
+            var response = System.Threading.Tasks.Task.Run(() => _apiService.EditProjectStepOperationAsync(
                 ProjectId,
                 ToolSerialNumber,
                 Operation.OperationNumber,
                 newComment
-                ).GetAwaiter().GetResult();
+                )).GetAwaiter().GetResult();
             IsLoading = false;
 
             if (response.Result != HttpResult.Success)

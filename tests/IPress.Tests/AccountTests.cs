@@ -5,7 +5,6 @@ using Autofac;
 using IPress.Models;
 using IPress.Services;
 using Xunit;
-using Zenmebex.API.DataTransferObjects.Zenmebex.V1;
 using R = IPress.Resources.Resources;
 
 namespace IPress.Tests

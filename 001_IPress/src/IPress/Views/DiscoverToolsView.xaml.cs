@@ -75,9 +75,8 @@ namespace IPress.Views
         private void RemoveButton(DiscoveredBluetoothLEDevice e)
         {
             Guid buttonId = buttonIds[e];
-            View toolInList = DiscoveredToolsContent.Children.Single(x => x.Id == buttonId);
 
-            Device.BeginInvokeOnMainThread(() => DiscoveredToolsContent.Children.Remove(toolInList));
+            Device.BeginInvokeOnMainThread(() => DiscoveredToolsContent.Children.Remove(DiscoveredToolsContent.Children.Single(x => x.Id == buttonId)));
 
             buttonIds.Remove(e);
         }

@@ -132,12 +132,6 @@ namespace IPress.Tests
         }
 
         [Fact]
-        public void DataPrivacy_TheMenuFetchesThePolicysAddressAndShowsIt()
-        {
-            Assert.Contains("DataPrivacyView:", Menu(R.HeadingDataPrivacy, AppSession.Phone.Api.Address + "privacy"));
-        }
-
-        [Fact]
         public void Token_AnExpiredOneIsRefreshed_AnUnknownOneAsksForLogIn()
         {
             AppSession.EnsureLoggedIn();

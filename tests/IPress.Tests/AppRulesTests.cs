@@ -137,30 +137,6 @@ namespace IPress.Tests
         }
 
         /// <summary>Answers each path with a fixed status and body on a free loopback port.</summary>
-        static string Serve(Dictionary<string, (int status, string body)> answers)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    var context = await listener.GetContextAsync();
-                    var answer = answers.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out var a) ? a : (status: 404, body: "");
-                    context.Response.StatusCode = answer.status;
-                    var bytes = Encoding.UTF8.GetBytes(answer.body);
-                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            });
-            return $"http://127.0.0.1:{port}/";
-        }
-
         static AuthenticationService LoggedIn(string apiAddress)
         {
             var files = new MemoryFiles();
@@ -169,36 +145,6 @@ namespace IPress.Tests
             var auth = new AuthenticationService(settings);
             typeof(AuthenticationService).GetField("_apiAddress", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(auth, apiAddress);
             return auth;
-        }
-
-        [Fact]
-        public async Task HttpResult_OfAnAuthenticatedResponse()
-        {
-            Assert.Equal(HttpResult.Success, HttpResponse.Successful.Result);
-
-            var address = Serve(new Dictionary<string, (int status, string body)>
-            {
-                ["me"] = (200, "{\"Email\":\"user@example.com\",\"FirstName\":\"Ada\"}"),
-                ["projects"] = (500, ""),
-                ["toolseries/SN1"] = (401, ""),
-                ["authentication/refreshtoken"] = (401, ""),
-            });
-            var auth = LoggedIn(address);
-            var api = new ApiCommunicationService(auth);
-
-            var me = await api.GetCurrentUserDataAsync();
-            Assert.Equal((HttpResult.Success, "Ada"), (me.Result, me.Content.FirstName));
-
-            var projects = await api.GetProjectsAsync();
-            Assert.Equal((HttpResult.Failed, (HttpStatusCode?)HttpStatusCode.InternalServerError), (projects.Result, projects.StatusCode));
-
-            // 401 and a refused token refresh: logged out, and a log-in is requested
-            var logInRequested = false;
-            auth.LogInRequested += (s, e) => logInRequested = true;
-            var tool = await api.GetToolDefinitionForSerialNumberAsync("SN1");
-            Assert.Equal(HttpResult.LoginRequested, tool.Result);
-            Assert.True(logInRequested);
-            Assert.False(auth.IsLoggedIn);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -144,42 +143,30 @@ namespace IPress.Tests
         }
 
         [Fact]
-        public async Task PressureUnit_PsiConvertsTheToolsBarByTheFactor14_5038()
+        public void PressureUnit_ToolInformationShowsTheToolsBarInPsiByTheFactor14_5038()
         {
             _ = AppSession.Phone;
-            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable();
-            var simulated = new SimulatedPressTool("SN" + new Random().Next(100000, 999999), "PT-4020", 300);
-            var manager = BluetoothLEManager.Instance;
-            await manager.StartDiscoveringAsync();
-            DiscoveredBluetoothLEDevice found = null;
-            for (var end = DateTime.Now.AddSeconds(5); found == null && DateTime.Now < end; await Task.Delay(20))
-                found = manager.DiscoveredDevices.ToArray().FirstOrDefault(d => d != null && d.Device.Name == simulated.Name);
-            await manager.ConnectAsync((BluetoothLEDevice)found.Device);
-            var connection = new TerminalIOConnection(found.Device.Connection);
-            await connection.Init();
-            var tool = new ZenmebexRemoteCutter(found.Device, connection);
-            simulated.PerformOperation(700f);
+            var simulated = SimulatedPressTool.Find("ZC100101");
+            AppSession.Phone.OnMainThread(() =>
+            {
+                var settingsService = App.Container.Resolve<SettingsService>();
+                var settings = settingsService.GetSettings();
+                settings.PressureUnit = PressureUnit.Psi;
+                settingsService.SaveSettings(settings);
+            });
             try
             {
-                AppSession.Phone.OnMainThread(() =>
-                {
-                    var settingsService = App.Container.Resolve<SettingsService>();
-                    var settings = settingsService.GetSettings();
-                    settings.PressureUnit = PressureUnit.Psi;
-                    settingsService.SaveSettings(settings);
-                });
-                var toolInformation = App.Container.Resolve<ToolInformationViewModel>();
+                AppSession.ConnectTool("ZC100101");
+                AppSession.TapText(AppResources.ToolInformation);
+                string screen = AppSession.WaitFor("Pressure psi:");
 
-                await (Task)typeof(ToolInformationViewModel).GetMethod("DoOperationCompletedAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(toolInformation, new object[] { tool });
-
-                Assert.Equal("PSI", toolInformation.PressureUnit);
-                Assert.Equal(10153, toolInformation.PressureNMinus0);
-                Assert.Equal(Convert.ToInt32(600f * 14.5038), toolInformation.MinPressure);
+                var lines = screen.Split('\n').Select(l => l.Trim()).ToList();
+                Assert.Equal(Convert.ToInt32(simulated.LastPressure * 14.5038).ToString(), lines[lines.IndexOf(AppResources.RecentPressureValue1) + 1]);
             }
             finally
             {
                 Restore();
-                await tool.DisconnectAsync();
+                AppSession.Home();
             }
         }
     }

@@ -232,6 +232,19 @@ namespace Xamarin.Forms
 		public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
 	}
 
+	public abstract class Cell : Element
+	{
+	}
+
+	[ContentProperty("View")]
+	public class ViewCell : Cell
+	{
+		public static readonly BindableProperty ViewProperty = BindableProperty.Create(nameof(View), typeof(View), typeof(ViewCell),
+			propertyChanged: (b, o, n) => { ((Element)b).RemoveLogicalChild((Element)o); ((Element)b).AddLogicalChild((Element)n); });
+
+		public View View { get => (View)GetValue(ViewProperty); set => SetValue(ViewProperty, value); }
+	}
+
 	[ContentProperty("Content")]
 	public class ScrollView : Layout
 	{

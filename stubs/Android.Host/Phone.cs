@@ -257,7 +257,10 @@ namespace Android.Host
 
         void Launch()
         {
-            Activity = new IPress.Droid.MainActivity();
+            // As the launcher does: the app's activity whose manifest entry is the main launcher.
+            var launcher = typeof(IPress.Droid.MainActivity).Assembly.GetTypes()
+                .Single(t => t.GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().Any(a => a.MainLauncher));
+            Activity = (IPress.Droid.MainActivity)System.Activator.CreateInstance(launcher);
             try
             {
                 DeviceScreen.Launch(Activity);

@@ -16,7 +16,7 @@ using PdfSharpCore.Fonts;
 
 namespace IPress.Droid
 {
-    [Activity(MainLauncher = false,
+    [Activity(MainLauncher = true,
         ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.UiMode | ConfigChanges.ScreenSize | ConfigChanges.SmallestScreenSize,
         Theme = "@style/MainTheme")]
     public class MainActivity : FormsAppCompatActivity, N.IDialogInterfaceOnDismissListener, IActivityListener, IPermissionManager

@@ -81,6 +81,10 @@ namespace Android.Host
                         var text = string.Join(" ", LabelsIn(tile.Content));
                         return Tappable(element, text.Length > 0 ? text : CommandName(element, tile.Command));
                     }
+                case Image image:
+                    return image.Source is FileImageSource file && !string.IsNullOrEmpty(file.File)
+                        ? new List<string> { $"(image {file.File})" }
+                        : new List<string>();
                 case ActivityIndicator indicator:
                     if (!indicator.IsRunning)
                         return new List<string>();

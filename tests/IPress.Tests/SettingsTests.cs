@@ -161,7 +161,7 @@ namespace IPress.Tests
                 string screen = AppSession.WaitFor("Pressure psi:");
 
                 var lines = screen.Split('\n').Select(l => l.Trim()).ToList();
-                Assert.Equal(Convert.ToInt32(simulated.LastPressure * 14.5038).ToString(), lines[lines.IndexOf(AppResources.RecentPressureValue1) + 1]);
+                Assert.Equal(Convert.ToInt32(simulated.LastPressure * 14.5038).ToString(), lines.Skip(lines.IndexOf(AppResources.RecentPressureValue1) + 1).First(l => !l.StartsWith("(image ")));
             }
             finally
             {

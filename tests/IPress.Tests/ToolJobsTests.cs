@@ -29,11 +29,11 @@ namespace IPress.Tests
 
         static View CurrentView => AppSession.Phone.OnMainThread(() => LayoutPageViewModel.Instance.CurrentView);
 
-        /// <summary>The trimmed line after the line that reads the label (the bars put their value under it).</summary>
+        /// <summary>The trimmed line after the line that reads the label (the bars put their value under it, below the pointer's image).</summary>
         static string LineAfter(string screen, string label)
         {
             var lines = screen.Split('\n').Select(l => l.Trim()).ToList();
-            return lines[lines.IndexOf(label) + 1];
+            return lines.Skip(lines.IndexOf(label) + 1).First(l => !l.StartsWith("(image "));
         }
 
         /// <summary>The value in the row that the label begins.</summary>

@@ -79,6 +79,8 @@ namespace Android.Host
                 case TouchableContentView tile:
                     {
                         var text = string.Join(" ", LabelsIn(tile.Content));
+                        if (text.Length == 0)
+                            text = string.Join(" ", Descendants(tile).OfType<Image>().Where(i => i.IsVisible).SelectMany(i => Render(i)));
                         return Tappable(element, text.Length > 0 ? text : CommandName(element, tile.Command));
                     }
                 case Image image:
@@ -180,6 +182,9 @@ namespace Android.Host
             text = Regex.Replace(text, @"<\s*(br|/p|/div|/li|/h\d)\s*/?>", "\n", RegexOptions.IgnoreCase);
             return WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", ""));
         }
+
+        static IEnumerable<Element> Descendants(Element element) =>
+            element.LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
 
         /// <summary>The visible labels' texts inside the element.</summary>
         internal static IEnumerable<string> LabelsIn(Element element)

@@ -64,8 +64,8 @@ namespace IPress.Tests
         {
             foreach (var (brand, tile, color, logo) in new[]
             {
-                (BrandDefinition.Milalio, "SetMilalioDesignCommand", "#2E8B57", "milalio_logo_image.png"),
-                (BrandDefinition.Zenmebex, "SetZenmebexDesignCommand", "#0057A0", "zenmebex_logo_image.png")
+                (BrandDefinition.Milalio, "brand_milalio.png", "#2E8B57", "milalio_logo_image.png"),
+                (BrandDefinition.Zenmebex, "brand_zenmebex.png", "#0057A0", "zenmebex_logo_image.png")
             })
             {
                 AppSession.Home();

@@ -70,7 +70,7 @@ namespace Android.Host
                 case Xamarin.Forms.Button button:
                     return Tappable(element, button.Text ?? CommandName(element, button.Command));
                 case ImageButton imageButton:
-                    return Tappable(element, CommandName(element, imageButton.Command) ?? imageButton.Source?.ToString());
+                    return Tappable(element, imageButton.Source is FileImageSource source && !string.IsNullOrEmpty(source.File) ? $"(image {source.File})" : CommandName(element, imageButton.Command));
                 case IPress.Controls.CheckBox checkBox:
                     {
                         var n = Add("check", checkBox.Text ?? "", element);

@@ -387,19 +387,13 @@ namespace ZenmebexApi
             var body = await ReadAsync<CloseProjectStepDto>(request);
             if (body == null || !body.EndToolCounter.HasValue)
                 return Results.BadRequest();
-            lock (_gate)
+            return OnOpenStep(request, id, step =>
             {
-                var p = Find(request, id);
-                if (p == null)
-                    return Results.NotFound();
-                var step = OpenStep(p);
-                if (step == null || State(p) == ProjectState.Closed)
-                    return Results.Conflict();
                 step.EndDate = Utc(body.EndDate);
                 step.EndToolCounter = body.EndToolCounter;
                 step.LastServiceDate = body.LastServiceDate?.ToUniversalTime();
                 return Results.NoContent();
-            }
+            });
         }
 
         /// <summary>Adds operations to the open step (OperationDate: Unix seconds, or milliseconds when larger than 1e11; OperationResult = OperationStopId, 0 = regular end); a counter already there is skipped.</summary>
@@ -408,14 +402,8 @@ namespace ZenmebexApi
             var body = await ReadAsync<CreateToolOperationForProjectStepDto[]>(request);
             if (body == null || body.Any(o => o == null))
                 return Results.BadRequest();
-            lock (_gate)
+            return OnOpenStep(request, id, step =>
             {
-                var p = Find(request, id);
-                if (p == null)
-                    return Results.NotFound();
-                var step = OpenStep(p);
-                if (step == null || State(p) == ProjectState.Closed)
-                    return Results.Conflict();
                 foreach (var o in body.Where(o => step.Operations.All(e => e.ToolTotalCounter != o.ToolTotalCounter)))
                 {
                     step.Operations.Add(new ToolOperationDataDto
@@ -439,6 +427,21 @@ namespace ZenmebexApi
                 }
                 step.Operations.Sort((a, b) => a.ToolTotalCounter.CompareTo(b.ToolTotalCounter));
                 return Results.NoContent();
+            });
+        }
+
+        /// <summary>Runs the change on the project's open step, under the lock: 404 for no such project, 409 when it has no open step or is closed.</summary>
+        private IResult OnOpenStep(HttpRequest request, int id, Func<FullProjectStepDto, IResult> change)
+        {
+            lock (_gate)
+            {
+                var p = Find(request, id);
+                if (p == null)
+                    return Results.NotFound();
+                var step = OpenStep(p);
+                if (step == null || State(p) == ProjectState.Closed)
+                    return Results.Conflict();
+                return change(step);
             }
         }
 

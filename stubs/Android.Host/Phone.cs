@@ -347,11 +347,8 @@ namespace Android.Host
             Touch();
             switch (element)
             {
-                case Xamarin.Forms.Button button:
+                case ButtonElement button:
                     button.SendClicked();
-                    break;
-                case ImageButton imageButton:
-                    imageButton.SendClicked();
                     break;
                 case IPress.Controls.CheckBox checkBox:
                     checkBox.SendClicked();

@@ -204,7 +204,7 @@ namespace Android.Host
         }
 
         internal static bool IsTappable(Element element) =>
-            element is Xamarin.Forms.Button || element is ImageButton || element is TouchableContentView || element is IPress.Controls.CheckBox;
+            element is ButtonElement || element is TouchableContentView || element is IPress.Controls.CheckBox;
 
         /// <summary>The name of the command property (of the binding context here or up the tree) that holds the command.</summary>
         static string CommandName(Element element, ICommand command)

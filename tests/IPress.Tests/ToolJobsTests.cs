@@ -236,8 +236,9 @@ namespace IPress.Tests
         {
             var simulated = Tool("ZC100103");
             var tool = ConnectedCutter("ZC100103");
-            var entered = new TaskCompletionSource<bool>();
-            var left = new TaskCompletionSource<bool>();
+            // the events come on the radio's thread: the test goes on elsewhere, or its waits would hold the radio (and the ServiceMode still on its way)
+            var entered = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var left = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             tool.OnRealTimeModeEntered += (s, e) => entered.TrySetResult(true);
             tool.OnRealTimeModeLeft += (s, e) => left.TrySetResult(true);
 

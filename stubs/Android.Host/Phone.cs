@@ -75,12 +75,14 @@ namespace Android.Host
             // A phone's runtime hands blocked background waits (the tiles' touch, the tool's requests) new threads at once.
             ThreadPool.GetMinThreads(out int workers, out int ports);
             ThreadPool.SetMinThreads(Math.Max(workers, 64), ports);
-            var api = ApiServer.StartAsync().GetAwaiter().GetResult();
-            Environment.SetEnvironmentVariable("IPRESS_API_ADDRESS", api.Address);
             DeviceScreen.FilesPath = Directory.CreateDirectory(filesDir).FullName;
+            // The API stand-in and the tools keep their state beside the app's files: the same folder continues it, a fresh one starts afresh.
+            var standIns = Directory.CreateDirectory(DeviceScreen.FilesPath.TrimEnd(Path.DirectorySeparatorChar) + ".standins").FullName;
+            var api = ApiServer.StartAsync(stateFile: Path.Combine(standIns, "api.json")).GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("IPRESS_API_ADDRESS", api.Address);
             foreach (var tool in Tools)
                 if (SimulatedPressTool.Find(tool.Serial) == null)
-                    new SimulatedPressTool(tool.Serial, tool.Type, tool.Operations);
+                    new SimulatedPressTool(tool.Serial, tool.Type, tool.Operations, Path.Combine(standIns, tool.Serial + ".txt"));
             BluetoothAdapter.DefaultAdapter.Disable();
             var phone = current = new Phone(api);
             DeviceScreen.Host = phone;

@@ -1,8 +1,10 @@
 // Stand-in for the ZENMEBEX press tool (a device): a simulated handheld press tool on the simulated radio of the Android.Bluetooth stand-in.
 // It advertises as "ZENMEBEX <serial>" with the Terminal I/O service, grants and spends Terminal I/O credits, and answers 006's commands
 // from its own state (serial, type, firmware, dates, battery, counters, five user profiles, history newest first, realtime mode).
+// Given a state file, it keeps its counters, battery, history and current profile there, so a tool started again continues where it was.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -47,14 +49,16 @@ namespace PressTool
         readonly Queue<byte[]> _outbox = new Queue<byte[]>();
         readonly string[] _profileNames = { "Standard", "Copper 16-95", "Aluminium 16-240", "Remote control", "Service" };
         readonly float[] _profileMinPressures = { 600f, 620f, 650f, 500f, 550f };
+        readonly string _stateFile;
         ISimulatedLink _link;
         int _creditsFromApp, _creditsToApp, _inFlight;
         bool _infoChanged;
         DateTime _lastActivity;
         int _total, _sinceService, _errorsRunning = 2, _errorsNotRunning = 1, _batteryMillivolts = 17400;
 
-        /// <summary>Creates a tool and switches it on: it advertises on the simulated radio and <see cref="Find"/> finds it.</summary>
-        public SimulatedPressTool(string serialNumber, string materialNumber = "PT-4020", int totalOperations = 1234)
+        /// <summary>Creates a tool and switches it on: it advertises on the simulated radio and <see cref="Find"/> finds it.
+        /// With a state file it continues the state saved there, if any, and saves each change to it.</summary>
+        public SimulatedPressTool(string serialNumber, string materialNumber = "PT-4020", int totalOperations = 1234, string stateFile = null)
         {
             SerialNumber = serialNumber;
             MaterialNumber = materialNumber;
@@ -66,6 +70,11 @@ namespace PressTool
             for (int i = 0; i < 3; i++)
                 Record(totalOperations - 2 + i, 660f + 15 * i, DateTime.Now.AddDays(-3).AddHours(i));
             _sinceService = totalOperations / 4;
+            _stateFile = stateFile;
+            if (stateFile != null && File.Exists(stateFile))
+                Load();
+            else
+                Save();
             lock (_tools)
                 _tools.Add(this);
             BluetoothRadio.Register(this);
@@ -122,6 +131,7 @@ namespace PressTool
                 _batteryMillivolts -= 3;
                 Record(_total, pressureBar ?? 640f + _random.Next(60), DateTime.Now);
                 _infoChanged = true;
+                Save();
             }
             Task.Run(async () =>
             {
@@ -154,6 +164,25 @@ namespace PressTool
             Put(r, 17, BitConverter.GetBytes((ushort)_batteryMillivolts));
             Put(r, 19, BitConverter.GetBytes(11.5f + _random.Next(30) / 10f));
             _history.Insert(0, r);
+        }
+
+        /// <summary>Writes the counters, battery, current profile (first line) and the history records (a line each) to the state file, if any.</summary>
+        void Save()
+        {
+            if (_stateFile != null)
+                File.WriteAllLines(_stateFile, new[] { string.Join(" ", _total, _sinceService, _batteryMillivolts, CurrentProfile) }.Concat(_history.Select(Convert.ToBase64String)));
+        }
+
+        void Load()
+        {
+            var lines = File.ReadAllLines(_stateFile);
+            var numbers = lines[0].Split(' ').Select(int.Parse).ToArray();
+            _total = numbers[0];
+            _sinceService = numbers[1];
+            _batteryMillivolts = numbers[2];
+            CurrentProfile = numbers[3];
+            _history.Clear();
+            _history.AddRange(lines.Skip(1).Select(Convert.FromBase64String));
         }
 
         #region radio
@@ -276,7 +305,10 @@ namespace PressTool
             {
                 var ok = data[0] < _profileNames.Length;
                 if (ok)
+                {
                     CurrentProfile = data[0];
+                    Save();
+                }
                 var reply = Cat(new[] { data[0] }, Ascii(ok ? "OK" : "ERROR"));
                 return Cat(Ascii(new ZenmebexToolResponseSelectUserprofile().Command), reply, new[] { CRCHelper.CalculateCRC(reply) });
             }

@@ -1,5 +1,5 @@
-// Stand-in for the Zenmebex web API (a server): an ASP.NET Core server on 127.0.0.1 with in-memory state.
-// This file starts and stops it, normalises the app's double slashes and checks bearer tokens.
+// Stand-in for the Zenmebex web API (a server): an ASP.NET Core server on 127.0.0.1 with in-memory state, saved to a file when given.
+// This file starts and stops it, normalises the app's double slashes, checks bearer tokens and saves the state after each change.
 using System;
 using System.Linq;
 using System.Net;
@@ -37,8 +37,8 @@ namespace ZenmebexApi
         /// <summary>Makes every token issued so far expired (still known to refreshtoken): lets a test take the app's refresh path.</summary>
         public void ExpireTokens() => _store.ExpireTokens();
 
-        /// <summary>Starts the server on 127.0.0.1 (port 0: a free port).</summary>
-        public static async Task<ApiServer> StartAsync(int port = 0)
+        /// <summary>Starts the server on 127.0.0.1 (port 0: a free port), continuing the state saved in stateFile (null: in memory only).</summary>
+        public static async Task<ApiServer> StartAsync(int port = 0, string stateFile = null)
         {
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(ApiServer).Assembly.GetName().Name });
             builder.Logging.ClearProviders().AddConsole().SetMinimumLevel(LogLevel.Warning);
@@ -46,13 +46,15 @@ namespace ZenmebexApi
             builder.Services.AddSingleton<IHostLifetime, NoConsoleLifetime>();
             var app = builder.Build();
 
-            var store = new Store();
-            app.Use((ctx, next) =>
+            var store = new Store(stateFile);
+            app.Use(async (ctx, next) =>
             {
                 var path = ctx.Request.Path.Value;
                 if (path != null && path.Contains("//"))
                     ctx.Request.Path = new PathString(Regex.Replace(path, "/{2,}", "/"));
-                return next(ctx);
+                await next(ctx);
+                if (!HttpMethods.IsGet(ctx.Request.Method))
+                    store.Save();
             });
             app.UseRouting();
 

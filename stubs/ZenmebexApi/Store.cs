@@ -1,5 +1,6 @@
-// Stand-in for the Zenmebex web API (a server): its in-memory state and the work of each call
+// Stand-in for the Zenmebex web API (a server): its state and the work of each call
 // (accounts and passwords, bearer tokens, user data, projects, steps, operations, comments, tool series).
+// The state is kept in memory and, when a file is given, saved to it (Save) and read from it at the start.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +36,7 @@ namespace ZenmebexApi
         private sealed class ResetRequestModel { public string Email { get; set; } public string ClientId { get; set; } }
         private sealed class Token { public Account Account; public DateTime Expires; }
         private sealed class Project { public Account Owner; public FullProjectDto Data; }
+        private sealed class Saved { public Dictionary<string, Account> Accounts; public Dictionary<string, Token> Tokens; public Dictionary<int, Project> Projects; public int NextProjectId, NextOperationId; }
 
         private static readonly TimeSpan TokenLifetime = TimeSpan.FromHours(1);
 
@@ -52,6 +54,41 @@ namespace ZenmebexApi
         private readonly Dictionary<string, Token> _tokens = new Dictionary<string, Token>(StringComparer.Ordinal);
         private readonly Dictionary<int, Project> _projects = new Dictionary<int, Project>();
         private int _nextProjectId = 1, _nextOperationId = 1;
+        private readonly string _file;
+        private static readonly JsonSerializerSettings Saving = new JsonSerializerSettings { PreserveReferencesHandling = PreserveReferencesHandling.Objects };
+
+        /// <summary>A store kept in memory only (file null), or saved to the file and continued from it when it exists.</summary>
+        public Store(string file = null)
+        {
+            _file = file;
+            if (file == null || !File.Exists(file))
+                return;
+            var saved = JsonConvert.DeserializeObject<Saved>(File.ReadAllText(file), Saving);
+            foreach (var account in saved.Accounts)
+                _accounts.Add(account.Key, account.Value);
+            foreach (var token in saved.Tokens)
+                _tokens.Add(token.Key, token.Value);
+            foreach (var project in saved.Projects)
+                _projects.Add(project.Key, project.Value);
+            _nextProjectId = saved.NextProjectId;
+            _nextOperationId = saved.NextOperationId;
+        }
+
+        /// <summary>Writes the accounts, tokens, projects and next numbers to the file (if any).</summary>
+        public void Save()
+        {
+            if (_file == null)
+                return;
+            lock (_gate)
+                File.WriteAllText(_file, JsonConvert.SerializeObject(new Saved
+                {
+                    Accounts = _accounts,
+                    Tokens = _tokens,
+                    Projects = _projects,
+                    NextProjectId = _nextProjectId,
+                    NextOperationId = _nextOperationId,
+                }, Saving));
+        }
 
         private static ToolDefinitionBaseDto Series(string name, ToolType type, string material, string latestFirmware) => new ToolDefinitionBaseDto
         {
@@ -111,6 +148,7 @@ namespace ZenmebexApi
             lock (_gate)
                 foreach (var token in _tokens.Values)
                     token.Expires = DateTime.UtcNow.AddSeconds(-1);
+            Save();
         }
 
         private static Account Me(HttpRequest request) => (Account)request.HttpContext.Items[typeof(Account)];

@@ -463,7 +463,8 @@ namespace Android.Host
                 else
                 {
                     var stream = Intent.GetParcelableExtra(Android.Content.Intent.ExtraStream);
-                    yield return (WantsResult ? "request: " : "opened: ") + Intent.Action + " " + (Intent.Data ?? stream) + (Intent.Type != null ? " (" + Intent.Type + ")" : "");
+                    yield return (WantsResult ? "request: " : "opened: ") + Intent.Action + " " + (Intent.Data ?? stream) + (Intent.Type != null ? " (" + Intent.Type + ")" : "")
+                        + ((Intent.Flags & Android.Content.ActivityFlags.GrantReadUriPermission) != 0 ? " granted read" : "");
                 }
                 yield return "  answer: " + Answers;
             }

@@ -132,6 +132,23 @@ namespace IPress.Tests
         }
 
         [Fact]
+        public async Task MyAccount_LeftBeforeItsDataLoaded_SendsNoUpdate()
+        {
+            AppSession.EnsureLoggedIn();
+            AppSession.Phone.Render();
+
+            AppSession.Phone.OnMainThread(() =>
+            {
+                var myAccount = App.Container.Resolve<ViewModels.MyAccountViewModel>();
+                myAccount.OnAppearing();
+                myAccount.OnDisapppearing();
+            });
+            await Task.Delay(1000);
+
+            Assert.DoesNotContain("toast:", AppSession.Phone.Render()); // neither saved nor refused: nothing was sent
+        }
+
+        [Fact]
         public void Token_AnExpiredOneIsRefreshed_AnUnknownOneAsksForLogIn()
         {
             AppSession.EnsureLoggedIn();

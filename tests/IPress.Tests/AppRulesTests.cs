@@ -116,6 +116,22 @@ namespace IPress.Tests
             var formatted = (FormattedString)new FormattedStringConverter().Convert("a <b>bold</b> end", typeof(FormattedString), null, CultureInfo.InvariantCulture);
             Assert.Equal(new[] { "a ", "bold", " end" }, formatted.Spans.Select(s => s.Text));
             Assert.Equal(FontAttributes.Bold, formatted.Spans[1].FontAttributes);
+
+            var casing = new TextCasingConverter();
+            Assert.Null(casing.Convert(null, typeof(string), "Upper", CultureInfo.InvariantCulture));
+            Assert.Equal("Text", casing.Convert("Text", typeof(string), null, CultureInfo.InvariantCulture));
+        }
+
+        [Theory]
+        [InlineData("a <b>bold", "a |*bold")]
+        [InlineData("a <B>bold</B> end", "a |*bold| end")]
+        [InlineData("a <b>", "a |*")]
+        public void FormattedText_ABoldMarkerLeftOpenInCapitalsOrAtTheEnd_IsConverted(string text, string spans)
+        {
+            var converting = Task.Run(() => (FormattedString)new FormattedStringConverter().Convert(text, typeof(FormattedString), null, CultureInfo.InvariantCulture));
+
+            Assert.True(converting.Wait(2000), "The converter does not return.");
+            Assert.Equal(spans, string.Join("|", converting.Result.Spans.Select(s => (s.FontAttributes == FontAttributes.Bold ? "*" : "") + s.Text)));
         }
 
         [Theory]

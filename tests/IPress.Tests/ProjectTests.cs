@@ -194,22 +194,23 @@ namespace IPress.Tests
         {
             AppSession.EnsureLoggedIn();
             var id = Unique();
-            var project = await ProjectWithOperationsAsync("Report " + id, "ZR" + id, 0, 0, 3);
+            var project = await ProjectWithOperationsAsync("Report " + id, "ZR" + id, new[] { 0, 0, 3 }.Concat(Enumerable.Repeat(0, 215)).ToArray());
             await Api.CloseProjectAsync(project, "Report " + id, "Done in " + id);
 
             OpenProject("Report " + id);
             AppSession.TapText(R.ButtonShowProjectReport);
             var opened = AppSession.WaitFor("opened:");
-            Assert.Contains("android.intent.action.VIEW", opened);
-            var file = Regex.Match(opened, @"file://(\S+) \(application/pdf\)").Groups[1].Value;
+            var uri = Regex.Match(opened, @"android.intent.action.VIEW (content://ipress.droid.fileprovider/files/(\S+)) \(application/pdf\) granted read");
+            Assert.True(uri.Success, opened);
+            var file = System.IO.Path.Combine(Android.App.DeviceScreen.FilesPath, uri.Groups[2].Value);
             var text = PdfText(file);
             var data = Project(project);
-            foreach (var expected in new[] { "Report " + id, "Done in " + id, "ZR" + id, data.UserName, data.CompanyName, "662", "673" }.Where(e => e != null))
+            foreach (var expected in new[] { "Report " + id, "Done in " + id, "ZR" + id, data.UserName, data.CompanyName, "662", "673", "3038" }.Where(e => e != null)) // 3038: the last of 218 operations, past the first 220 rows
                 Assert.Contains(expected, text);
             AppSession.Do("back");
 
             AppSession.TapText(R.ButtonShareProjectReport);
-            Assert.Contains("android.intent.action.SEND file://" + file, AppSession.WaitFor("opened:"));
+            Assert.Contains("android.intent.action.SEND " + uri.Groups[1].Value + " (application/pdf) granted read", AppSession.WaitFor("opened:"));
             AppSession.Do("back");
         }
 

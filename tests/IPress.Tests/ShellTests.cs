@@ -159,6 +159,21 @@ namespace IPress.Tests
         }
 
         [Fact]
+        public void ATileRunsItsCommandOnTheMainThread()
+        {
+            var ranOffTheMainThread = new TaskCompletionSource<bool>();
+            AppSession.Phone.OnMainThread(() =>
+            {
+                var tile = new IPress.Controls.TouchableContentView { Command = new Command(() => ranOffTheMainThread.TrySetResult(Device.IsInvokeRequired)) };
+                _ = tile.TouchDown();
+                tile.TouchUp();
+            });
+
+            Assert.True(ranOffTheMainThread.Task.Wait(2000), "The tile's command did not run.");
+            Assert.False(ranOffTheMainThread.Task.Result);
+        }
+
+        [Fact]
         public void TheMenuOpensAppSettingsDataPrivacyImprintAndMyAccount()
         {
             AppSession.Home();

@@ -8,6 +8,7 @@ using IPress.Views;
 using PressTool;
 using Xamarin.Forms;
 using Xunit;
+using Zenmebex.Communication.BluetoothLE;
 using Zenmebex.Communication.BluetoothLE.TerminalIO;
 using Zenmebex.Communication.BluetoothLE.TerminalIO.Commands;
 using R = IPress.Resources.Resources;
@@ -128,6 +129,8 @@ namespace IPress.Tests
             Assert.Contains($"{R.OperationsUntilService} | {simulated.CrimpsMax - simulated.OperationsSinceService}", screen);
             Assert.Contains($"{R.LabelLastServiceDate} | {AppSession.Phone.OnMainThread(() => simulated.MaintenanceDate.ToString("d"))}", screen);
             Assert.Equal(Convert.ToInt32(simulated.LastPressure).ToString(), LineAfter(screen, R.RecentPressureValue1));
+            var viewModel = (ToolInformationViewModel)CurrentView.BindingContext;
+            Assert.InRange((viewModel.NextServiceDate - simulated.MaintenanceDate.AddDays(365)).TotalDays, -1, 1); // the tool's service interval: 365 days
             var total = simulated.TotalOperations;
 
             AppSession.Do("crimp ZC100101");
@@ -179,6 +182,7 @@ namespace IPress.Tests
             AppSession.WaitFor($"{R.CurrentUserProfile} | {other}");
             Assert.Equal(other, simulated.ProfileNames[simulated.CurrentProfile]);
             Assert.Equal(new[] { other.ToUpperInvariant() }, MarkedProfiles());
+            Assert.Equal(new[] { other }, AppSession.ConnectedTool.GetUserProfilesAsync().GetAwaiter().GetResult().Profiles.Where(p => p.IsActive).Select(p => p.Name));
             AppSession.Home();
         }
 
@@ -189,6 +193,62 @@ namespace IPress.Tests
             return ((Grid)((ToolSettingsView)LayoutPageViewModel.Instance.CurrentView).Content).Children.OfType<StackLayout>().SelectMany(s => s.Children).OfType<Button>()
                 .Where(b => b.BackgroundColor.Equals(active)).Select(b => b.Text).ToArray();
         });
+
+        [Fact]
+        public void ConnectView_OpenedWhileAToolIsConnected_GoesBackAndConnectsNoTool()
+        {
+            AppSession.ConnectTool("ZC100101");
+            var connected = AppSession.ConnectedTool;
+
+            AppSession.Phone.OnMainThread(() =>
+            {
+                LayoutPageViewModel.Instance.ToolToConnect = BluetoothLEManager.Instance.ConnectedDevices.Last();
+                LayoutPageViewModel.Instance.Navigate(new ConnectToolView(), false);
+            });
+            Thread.Sleep(3000);
+
+            Assert.IsType<MainView>(CurrentView);
+            Assert.Same(connected, AppSession.ConnectedTool);
+        }
+
+        /// <summary>A phone with Bluetooth LE and no GPS; it has granted the location permission.</summary>
+        sealed class PhoneWithoutGps : Android.Content.Context, Zenmebex.Communication.BluetoothLE.Droid.IPermissionManager
+        {
+            sealed class Features : Android.Content.PM.PackageManager
+            {
+                public override bool HasSystemFeature(string name) => name == FeatureBluetoothLe;
+            }
+
+            public override Android.Content.PM.PackageManager PackageManager { get; } = new Features();
+            public bool HasPermission(string permission) => true;
+            public Task<bool> RequestPermissionAsync(string permission) => Task.FromResult(true);
+        }
+
+        [Fact]
+        public async Task AndroidBluetooth_APhoneWithoutGpsFindsAndConnectsATool_ACharacteristicWithNoValueYetIsRead()
+        {
+            AppSession.DisconnectTool();
+            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable();
+            var phone = new PhoneWithoutGps();
+            var adapter = (Zenmebex.Communication.BluetoothLE.Droid.BluetoothLEAdapter)Activator.CreateInstance(typeof(Zenmebex.Communication.BluetoothLE.Droid.BluetoothLEAdapter),
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { phone, null, phone }, null);
+            var found = new TaskCompletionSource<BluetoothLEDevice>(TaskCreationOptions.RunContinuationsAsynchronously);
+            adapter.OnDeviceDiscovered += (s, e) => { if (e.DiscoveredDevice.Name == "ZENMEBEX ZC100103") found.TrySetResult((BluetoothLEDevice)e.DiscoveredDevice); };
+
+            adapter.StartDiscovering(null);
+            var device = await found.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            adapter.StopDiscovering();
+            await adapter.ConnectAsync(device);
+            try
+            {
+                var service = await device.Connection.GetServiceAsync(Zenmebex.Communication.BluetoothLE.TerminalIO.Constants.TerminalIOGattServiceUuid);
+                Assert.Null(await device.Connection.ReadValueAsync(service.GetCharacteristic(Zenmebex.Communication.BluetoothLE.TerminalIO.Constants.UARTCreditsRXCharacteristicUuid)));
+            }
+            finally
+            {
+                await adapter.DisconnectAsync(device);
+            }
+        }
 
         [Fact]
         public void Sleep_DisconnectsTheTool()
@@ -254,6 +314,7 @@ namespace IPress.Tests
 
             Assert.Same(left.Task, await Task.WhenAny(left.Task, Task.Delay(5000)));
             Until(() => !simulated.IsInRealtimeMode, "The tool is still in realtime mode.", 2);
+            Assert.False(tool.IsInRealTimeMode);
         }
 
         [Theory]

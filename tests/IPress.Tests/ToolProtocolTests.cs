@@ -102,6 +102,7 @@ namespace IPress.Tests
         public async Task ToolInfoProfilesAndHistoryAreReadFromTheTool()
         {
             var (tool, gatt) = await OpenTool("OK");
+            gatt.PacketSize = 100; // the long answers come in several packets, as over a small MTU
             var changed = new TaskCompletionSource<bool>();
             tool.OnNewOperationCompleted += (s, e) => changed.TrySetResult(true);
 
@@ -157,6 +158,35 @@ namespace IPress.Tests
             Assert.Same(device, connected);
             Assert.True(adapter.IsBluetoothEnabled);
             Assert.True(await TerminalIOConnection.SupportsTerminalIO(device.Connection));
+        }
+
+        [Fact]
+        public async Task ConnectingFailsWhenTheToolRefusesTheCreditsWrite()
+        {
+            var device = new BluetoothLEDevice(new FakeAdapter(new FakeGatt(null) { RefusesWrites = true }), Guid.NewGuid(), "ZENMEBEX 1", -50, null);
+            await device.Connect();
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => new TerminalIOConnection(device.Connection).Init());
+        }
+
+        [Fact]
+        public async Task FramesWaitingForCreditsAreAllSentWhenTheToolGrantsThem_AndABadAnswerFailsTheCommandAtOnce()
+        {
+            var gatt = new FakeGatt(command => Answer(command, "OK")) { CreditsGranted = 0, BadCrc = true };
+            var device = new BluetoothLEDevice(new FakeAdapter(gatt), Guid.NewGuid(), "ZENMEBEX 1", -50, null);
+            await device.Connect();
+            var connection = new TerminalIOConnection(device.Connection);
+            await connection.Init();
+            var frame = ZenmebexToolCommandReadData.GetHistoryDataCommand(0).GetCommandBytes();
+
+            for (int i = 0; i < 3; i++)
+                connection.QueueSendData(frame, 1000);
+            gatt.Notify(Constants.UARTCreditsTXCharacteristicUuid, new byte[] { 64 });
+            for (var end = DateTime.UtcNow.AddSeconds(2); gatt.Written.Count < 3 && DateTime.UtcNow < end; await Task.Delay(20)) { }
+            Assert.Equal(3, gatt.Written.Count);
+
+            var failed = await Assert.ThrowsAnyAsync<Exception>(() => new ZenmebexTool(device, connection).SendCommandAsync(ZenmebexToolCommandReadData.GetHistoryDataCommand(0), 5000));
+            Assert.Equal("Response validation failed.", failed.Message);
         }
 
         static async Task<(ZenmebexTool, FakeGatt)> OpenTool(string selectAnswer)
@@ -231,12 +261,16 @@ namespace IPress.Tests
             protected override Task<bool> RequestEnableBluetoothInternal() => Task.FromResult(true);
         }
 
-        /// <summary>A GATT that acknowledges every write and subscription, grants 64 credits and answers each frame a few ms later.</summary>
+        /// <summary>A GATT that acknowledges every write and subscription, grants 64 credits and answers each frame a few ms later
+        /// (in packets of PacketSize bytes; with a bad CRC if BadCrc), unless it refuses writes.</summary>
         sealed class FakeGatt : IGatt
         {
             readonly Func<byte[], byte[]> answer;
             readonly IBluetoothLEService service;
             public readonly List<byte[]> Written = new List<byte[]>();
+            public int PacketSize = int.MaxValue;
+            public byte CreditsGranted = 64;
+            public bool RefusesWrites, BadCrc;
 
             public FakeGatt(Func<byte[], byte[]> answer)
             {
@@ -262,20 +296,29 @@ namespace IPress.Tests
 
             public void WriteCharacteristicValue(IBluetoothLECharacteristic characteristic, byte[] value, bool withResponse)
             {
+                if (RefusesWrites)
+                    throw new InvalidOperationException("The device is not connected.");
                 OnCharacteristicValueWrite?.Invoke(this, new CharacteristicUpdatedEventArgs(true, characteristic));
                 if (characteristic.Uuid == Constants.UARTCreditsRXCharacteristicUuid)
-                    Notify(Constants.UARTCreditsTXCharacteristicUuid, new byte[] { 64 });
+                    Notify(Constants.UARTCreditsTXCharacteristicUuid, new byte[] { CreditsGranted });
                 else if (characteristic.Uuid == Constants.UARTDataRXCharacteristicUuid)
                 {
                     lock (Written)
                         Written.Add(value);
-                    Notify(Constants.UARTDataTXCharacteristicUuid, answer(value));
+                    var frame = answer(value);
+                    if (BadCrc)
+                        frame[frame.Length - 1] ^= 0x5A;
+                    Notify(Constants.UARTDataTXCharacteristicUuid, frame);
                 }
             }
 
             public void Notify(string uuid, byte[] value)
             {
-                Task.Delay(5).ContinueWith(_ => OnCharacteristicValueUpdate?.Invoke(this, new CharacteristicUpdatedEventArgs(true, new BluetoothLECharacteristic(Guid.Empty, uuid, value, null))));
+                Task.Delay(5).ContinueWith(_ =>
+                {
+                    for (int i = 0; i < value.Length; i += PacketSize)
+                        OnCharacteristicValueUpdate?.Invoke(this, new CharacteristicUpdatedEventArgs(true, new BluetoothLECharacteristic(Guid.Empty, uuid, value.Skip(i).Take(PacketSize).ToArray(), null)));
+                });
             }
         }
     }

@@ -82,7 +82,7 @@ namespace IPress.Controls
         public void RefreshValidationBar()
         {
             var width1 = Math.Max(this.ZeroPoint - this.Min, 1);
-            var width2 = Math.Max(this.Max - this.Min - this.ZeroPoint, 1);
+            var width2 = Math.Max(this.Max - this.ZeroPoint, 1);
 
             var left = (this.ZeroPoint - this.Min > 0) ? new GridLength(width1, GridUnitType.Star) : new GridLength(0, GridUnitType.Absolute);
             var right = new GridLength(width2, GridUnitType.Star);
@@ -94,10 +94,10 @@ namespace IPress.Controls
 
         public void RefreshPointerBar()
         {
-            var value1 = Math.Max(this.Pointer, 1);
+            var value1 = Math.Max(this.Pointer - this.Min, 1);
             var value2 = Math.Max(this.Max-this.Pointer,1);
 
-            var left = (this.Pointer > 0) ? new GridLength(value1, GridUnitType.Star) : new GridLength(0, GridUnitType.Absolute);
+            var left = (this.Pointer > this.Min) ? new GridLength(value1, GridUnitType.Star) : new GridLength(0, GridUnitType.Absolute);
             var right = new GridLength(value2, GridUnitType.Star);
 
             this.PointerValidationBar.ColumnDefinitions[0].Width = this.PointerBar.ColumnDefinitions[0].Width = left;

@@ -39,12 +39,16 @@ namespace IPress.Converters
                 if (IsControlSymbol(startIndex, s))
                 {
                     endIndex = NextClosingIndex(startIndex, s);
+                    if (endIndex == -1)
+                    {
+                        endIndex = s.Length;
+                    }
 
                     span.Text = s.Substring(startIndex + startSymbol.Length, endIndex - startIndex - startSymbol.Length);
                     span.FontAttributes = FontAttributes.Bold;
 
                     endIndex += endSymbol.Length;
-                    if (endIndex == s.Length)
+                    if (endIndex >= s.Length)
                     {
                         endIndex = -1;
                     }
@@ -76,12 +80,12 @@ namespace IPress.Converters
 
         private bool IsControlSymbol(int i, string s)
         {
-            if (i + startSymbol.Length >= s.Length)
+            if (i + startSymbol.Length > s.Length)
             {
                 return false;
             }
 
-            return s.Substring(i, startSymbol.Length).Equals(startSymbol);
+            return s.Substring(i, startSymbol.Length).Equals(startSymbol, StringComparison.InvariantCultureIgnoreCase);
         }
 
         private int NextStartIndex(int i, string s)

@@ -14,12 +14,12 @@ namespace IPress.Converters
         {
             String type = (String) parameter;
             String input = (String) value;
-            switch (type.ToUpper())
+            switch (type?.ToUpper())
             {
                 case "UPPER":
-                    return input.ToUpper();
+                    return input?.ToUpper();
                 case "LOWER":
-                    return input.ToLower();
+                    return input?.ToLower();
                 default:
                     return input;
             }

@@ -10,14 +10,14 @@ namespace Zenmebex.API.DataTransferObjects
 		[Required]
 		public string ToolCategoryName { get; set; }
 		[Required]
-		public DateTime ManufacturingDate { get; set; }
+		public DateTime? ManufacturingDate { get; set; }
 		public string ToolNote { get; set; }
 		public string OemSerialNumber { get; set; }
 		[Required]
-		public int FirmwareId { get; set; }
+		public int? FirmwareId { get; set; }
 		[Required]
 		public string ParameterSapName { get; set; }
 		[Required]
-		public int ParameterRevisionNumber { get; set; }
+		public int? ParameterRevisionNumber { get; set; }
     }
 }

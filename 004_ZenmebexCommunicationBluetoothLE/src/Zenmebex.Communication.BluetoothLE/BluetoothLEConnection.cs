@@ -116,7 +116,7 @@ namespace Zenmebex.Communication.BluetoothLE
             catch (Exception e)
             {
                 Logger.WriteToLog($"Writing Characteristic Value exception: {e.Message}", LogLevel.Critical, "WriteValueAsync", "BluetoothLEConnection.cs", 149);
-
+                throw;
             }
             finally
             {
@@ -171,6 +171,11 @@ namespace Zenmebex.Communication.BluetoothLE
                 _gatt.SubscribeCharacteristic(subscriptionType, characteristic);
                 await tcs.Task;
             }
+            catch
+            {
+                _subscriptions.Remove(characteristic);
+                throw;
+            }
             finally
             {
                 _gatt.OnDescriptorValueUpdate -= handler;
@@ -188,9 +193,10 @@ namespace Zenmebex.Communication.BluetoothLE
             var cta = tcs.AddTimeout(5000);
             EventHandler<DescriptorUpdatedEventArgs> handler = (sender, args) =>
             {
-                tcs.SetResult(true);
+                tcs.TrySetResult(true);
             };
             _gatt.OnDescriptorValueUpdate += handler;
+            _subscriptions.Remove(characteristic);
             try
             {
                 _gatt.UnsubscribeCharacteristic(characteristic);
@@ -244,7 +250,7 @@ namespace Zenmebex.Communication.BluetoothLE
 
             EventHandler<ServicesDiscoveredEventArgs> callback = (sender, args) =>
             {
-                tcs.TrySetResult(_gatt.GetDiscoveredServices().Any(s => s.Uuid == serviceUuid));
+                tcs.TrySetResult(_gatt.GetDiscoveredServices().Any(s => string.Equals(s.Uuid, serviceUuid, StringComparison.OrdinalIgnoreCase)));
             };
             _gatt.OnServicesDiscovered += callback;
             try

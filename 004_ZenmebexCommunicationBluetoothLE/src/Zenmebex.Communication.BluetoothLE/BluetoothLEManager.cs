@@ -18,7 +18,7 @@ namespace Zenmebex.Communication.BluetoothLE
         private readonly IBluetoothLEAdapter _Adapter;
         private readonly ObservableCollection<DiscoveredBluetoothLEDevice> _DiscoveredDevices;
         private readonly ObservableCollection<IBluetoothLEDevice> _ConnectedDevices;
-        private readonly bool _IsDiscovering;
+        private bool _IsDiscovering;
         private BluetoothLEManager(IBluetoothLEAdapter adapter)
         {
             _Adapter = adapter;
@@ -116,11 +116,13 @@ namespace Zenmebex.Communication.BluetoothLE
                 throw new ArgumentNullException("serviceUuids");
 
             await Task.Run(() => Adapter.StartDiscovering(serviceUuids));
+            _IsDiscovering = true;
         }
 
         public async Task StopDiscoveringAsync()
         {
             await Task.Run(() => Adapter.StopDiscovering());
+            _IsDiscovering = false;
         }
 
         /// <summary>

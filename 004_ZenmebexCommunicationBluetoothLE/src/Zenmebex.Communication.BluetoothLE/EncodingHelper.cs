@@ -31,7 +31,7 @@ namespace Zenmebex.Communication.BluetoothLE
 
             int ansiByteIndex = 0;
 
-            for (int i = 0; i < unicodeBytes.Length; i += 2)
+            for (int i = 0; i + 1 < unicodeBytes.Length; i += 2)
             {
                 if (unicodeBytes[i + 1] == 0)
                 {

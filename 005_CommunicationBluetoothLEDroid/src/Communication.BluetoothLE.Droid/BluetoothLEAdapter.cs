@@ -37,6 +37,11 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             adapter = manager.Adapter;
             IsBluetoothAvailable = adapter != null;
 
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
+                scanCallbackNewApi = new ScanResultForwarder(this);
+            else
+                scanCallbackLegacy = new LegacyScanForwarder(this);
+
             var packageManager = context.PackageManager;
             if (!IsBluetoothAvailable ||
                 !packageManager.HasSystemFeature(Android.Content.PM.PackageManager.FeatureBluetoothLe) ||
@@ -44,12 +49,6 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
                 return;
 
             IsBluetoothEnabled = adapter.IsEnabled;
-
-            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
-                scanCallbackNewApi = new ScanResultForwarder(this);
-            else
-                scanCallbackLegacy = new LegacyScanForwarder(this);
-
         }
 
         /// <summary>
@@ -162,7 +161,8 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             var tcs = new TaskCompletionSource<bool>();
             EventHandler<ActivityResult> resultHandler = (s, e) =>
             {
-                tcs.SetResult(e.Result == Android.App.Result.Ok);
+                if (e.RequestCode == REQUESTENABLE)
+                    tcs.TrySetResult(e.Result == Android.App.Result.Ok);
             };
             this.activityListener.OnActivityResultReceived += resultHandler;
 

@@ -197,6 +197,8 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
                     }
                 }
             }
+
+            SetIsInRealtimeMode(false);
         }
 
         /// <summary>

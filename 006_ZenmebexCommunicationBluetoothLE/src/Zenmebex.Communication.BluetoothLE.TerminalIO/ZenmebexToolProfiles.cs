@@ -25,6 +25,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
                 throw new ArgumentException("Das gewählte Profil ist nicht vorhanden");
             }
 
+            Current?.SetIsActive(false);
             Current = profile;
             Current.SetIsActive(true);
         }

@@ -104,6 +104,9 @@ namespace Android.App
 
         internal static void StartActivity(Android.Content.Context context, Android.Content.Intent intent, int? requestCode)
         {
+            var uri = (intent.Data ?? intent.GetParcelableExtra(Android.Content.Intent.ExtraStream))?.ToString();
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N && uri != null && uri.StartsWith("file://"))
+                throw new Android.OS.FileUriExposedException(uri + " exposed beyond app through Intent");
             Post(host => host.StartActivity(context, intent, requestCode));
         }
 

@@ -7,7 +7,7 @@ namespace Android.Bluetooth
     public sealed class BluetoothGattCharacteristic : Java.Lang.Object
     {
         private readonly List<BluetoothGattDescriptor> _descriptors = new List<BluetoothGattDescriptor>();
-        private byte[] _value = new byte[0];
+        private byte[] _value;
 
         internal BluetoothGattCharacteristic(Java.Util.UUID uuid, GattProperty properties)
         {

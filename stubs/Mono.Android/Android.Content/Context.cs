@@ -15,6 +15,9 @@ namespace Android.Content
 
         public virtual PM.PackageManager PackageManager => packageManager;
 
+        /// <summary>The package Xamarin.Android names after the head's assembly (no manifest sets another).</summary>
+        public virtual string PackageName => "ipress.droid";
+
         public virtual Res.AssetManager Assets => assets;
 
         /// <summary>The app's private files: the folder <see cref="Android.App.DeviceScreen.FilesPath"/>, created when first asked for.</summary>

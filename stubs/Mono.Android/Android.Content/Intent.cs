@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android's Android.Content.Intent (Mono.Android): an activity to start (the host shows it).
+// Stand-in for Xamarin.Android's Android.Content.Intent, ActivityFlags and ActivityNotFoundException (Mono.Android): an activity to start (the host shows it).
 using System.Collections.Generic;
 
 namespace Android.Content
@@ -27,6 +27,14 @@ namespace Android.Content
 
         public string Type { get; private set; }
 
+        public ActivityFlags Flags { get; private set; }
+
+        public Intent AddFlags(ActivityFlags flags)
+        {
+            Flags |= flags;
+            return this;
+        }
+
         public Intent SetDataAndType(Android.Net.Uri data, string type)
         {
             Data = data;
@@ -51,5 +59,15 @@ namespace Android.Content
             extras.TryGetValue(name, out Android.OS.IParcelable value);
             return value;
         }
+    }
+
+    [System.Flags]
+    public enum ActivityFlags
+    {
+        GrantReadUriPermission = 1
+    }
+
+    public class ActivityNotFoundException : System.Exception
+    {
     }
 }

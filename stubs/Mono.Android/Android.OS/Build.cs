@@ -14,6 +14,7 @@ namespace Android.OS
         Kitkat = 19,
         Lollipop = 21,
         M = 23,
+        N = 24,
         Q = 29,
         S = 31
     }

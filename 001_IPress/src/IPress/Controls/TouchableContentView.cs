@@ -19,6 +19,7 @@ namespace IPress.Controls {
 
         private Color? previousBackgroundColor;
         private EventHandler clickHandler;
+        private ICommand attachedCommand;
 
         public event EventHandler Click {
             add {
@@ -111,7 +112,7 @@ namespace IPress.Controls {
             if (!this.IsActive) {
                 this.clickHandler?.Invoke(this, EventArgs.Empty);
                 if (this.Command != null && this.CanExecute) {
-                    await Task.Run(new Action(this.ExecuteCommand));
+                    this.ExecuteCommand();
                 }
             }
         }
@@ -121,6 +122,10 @@ namespace IPress.Controls {
         }
 
         private void AttachCommand() {
+            if (this.attachedCommand != null) {
+                this.attachedCommand.CanExecuteChanged -= this.OnCommandCanExecuteChanged;
+            }
+            this.attachedCommand = this.Command;
             if (this.Command != null) {
                 this.Command.CanExecuteChanged += this.OnCommandCanExecuteChanged;
                 this.CanExecute = this.Command.CanExecute(this.CommandParameter ?? this);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using IPress.Models;
 using IPress.Resources;
@@ -245,6 +246,11 @@ namespace IPress.ViewModels
         private IEnumerable<ZenmebexToolOperation> historyData;
 
         /// <summary>
+        /// Lets one refresh of the tool information run at a time.
+        /// </summary>
+        private readonly SemaphoreSlim refreshing = new SemaphoreSlim(1, 1);
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="T:IPress.ViewModels.ToolInformationViewModel"/> class.
         /// </summary>
         /// <param name="settingsService">Settings service.</param>
@@ -444,7 +450,7 @@ namespace IPress.ViewModels
             IsServiceVisible = true;
             LastServiceDate = toolInfo.LastServiceDate;
             NextServiceDays = Convert.ToInt32((toolInfo.NextServiceDate - DateTime.Now).TotalDays);
-            NextServiceDate = LastServiceDate.AddDays(NextServiceDays);
+            NextServiceDate = toolInfo.NextServiceDate;
             LastServiceOperations = toolInfo.TotalOperations - toolInfo.OperationsSinceService;
             OperationsSinceService = toolInfo.OperationsSinceService;
             OperationsToService = toolInfo.OperationsToService;
@@ -547,6 +553,7 @@ namespace IPress.ViewModels
         private async Task DisplayToolInformation()
         {
             IsLoadingInBackground = true;
+            await refreshing.WaitAsync();
 
             try
             {
@@ -562,6 +569,7 @@ namespace IPress.ViewModels
             }
             finally
             {
+                refreshing.Release();
                 IsLoadingInBackground = false;
             }
         }

@@ -133,7 +133,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
     private void EmptyBuffer()
     {
       //Wenn noch Daten vom Buffer senden
-      if(_sendRequestBuffer.HasItems())
+      while (_sendRequestBuffer.HasItems() && _rxCredits > 0)
       {
         RawPacket request = _sendRequestBuffer.Dequeue();
         QueueSendData(request.GetPayload(), request.GetLength());

@@ -87,16 +87,16 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         //Buffer füllen
         dataBuffer.AddRange(data);
         //Wenn Antwort fehlerhaft Ende
-        if (dataBuffer.Count > responseObject.GetReportedFullLength(data))
+        if (dataBuffer.Count > responseObject.GetReportedFullLength(dataBuffer.ToArray()))
         {
-          Logger.WriteToLog(String.Format("Response Invalid (has error response?) Expected length: {0}, Actual length: {1}, Raw Response: {2}", responseObject.GetReportedFullLength(data), dataBuffer.Count, BitConverter.ToString(data)), LogLevel.Debug);
+          Logger.WriteToLog(String.Format("Response Invalid (has error response?) Expected length: {0}, Actual length: {1}, Raw Response: {2}", responseObject.GetReportedFullLength(dataBuffer.ToArray()), dataBuffer.Count, BitConverter.ToString(data)), LogLevel.Debug);
           dataBuffer.Clear();
           dataBuffer.Capacity = 0;
           return;
         }
 
         //Wenn Datensatz verspätet empfangen wird, ignorieren
-        if (cancellation == null || cancellation.IsCancellationRequested)
+        if (cancellation != null && cancellation.IsCancellationRequested)
         {
           Logger.WriteToLog("Response Timeout", LogLevel.Warning);
           completionSource.TrySetCanceled();
@@ -111,14 +111,21 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         }
         if (dataBuffer.Count >= dataBufferLength)
         {
-          //Erst mal Daten in Response Objekt parsen
-          responseObject.SetResponse(dataBuffer.ToArray());
+          try
+          {
+            //Erst mal Daten in Response Objekt parsen
+            responseObject.SetResponse(dataBuffer.ToArray());
 
-          //dann wird auf Ok Vergleich eine eventuelle Exception geworfen
-          //Das muss hier passieren, da in den Exception das gesamte Datenobjekt empfangen werden muss, es aber erst verworfen wird, wenn es gültig ist.
-          responseObject.Validate();
-          //Task in jedem Fall beenden
-          completionSource.SetResult(responseObject);
+            //dann wird auf Ok Vergleich eine eventuelle Exception geworfen
+            //Das muss hier passieren, da in den Exception das gesamte Datenobjekt empfangen werden muss, es aber erst verworfen wird, wenn es gültig ist.
+            responseObject.Validate();
+            //Task in jedem Fall beenden
+            completionSource.SetResult(responseObject);
+          }
+          catch (Exception e)
+          {
+            completionSource.TrySetException(e);
+          }
         }
       };
 

@@ -31,7 +31,7 @@ namespace Zenmebex.Logging
             string logMessage = FormatMessage(message, logLevel);
 
             if (logLevel <= LogLevel.Error)
-                logMessage += FormatMemberNames(memberName, sourceFilePath, sourceLineNumber);
+                logMessage += Environment.NewLine + FormatMemberNames(memberName, sourceFilePath, sourceLineNumber);
 
             Debug.WriteLine(logMessage);
         }
@@ -52,7 +52,7 @@ namespace Zenmebex.Logging
         private string FormatMessage(string logMessage, LogLevel logLevel)
         {
             var currentTime = System.DateTime.Now;
-            return Environment.NewLine + currentTime.ToString("yyyy-MM-dd hh:mm:ss.fff") + " | " + logLevel.ToString() + Environment.NewLine + logMessage;
+            return Environment.NewLine + currentTime.ToString("yyyy-MM-dd HH:mm:ss.fff") + " | " + logLevel.ToString() + Environment.NewLine + logMessage;
         }
 
         private string FormatMemberNames(string memberName, string sourceFilePath, int sourceLineNumber)

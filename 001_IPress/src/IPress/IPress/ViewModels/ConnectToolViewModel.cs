@@ -17,7 +17,8 @@ namespace IPress.ViewModels
         {
             if (toolService.IsConnected)
                 GoBack();
-            Task.Run(() => connectToolAsync()).LogException();
+            else if (ToolToConnect != null)
+                Task.Run(() => connectToolAsync()).LogException();
         }
 
         public override void OnDisapppearing()

@@ -126,9 +126,9 @@ namespace IPress.ViewModels
 
             // If nothing has changed, we don't need to update anything
 
-            if (_preliminaryInputCompany == InputCompany
-                && _preliminaryInputFirstName == InputFirstName
-                && _preliminaryInputLastName == InputLastName)
+            if ((_preliminaryInputCompany ?? string.Empty) == InputCompany
+                && (_preliminaryInputFirstName ?? string.Empty) == InputFirstName
+                && (_preliminaryInputLastName ?? string.Empty) == InputLastName)
             {
                 return;
             }

@@ -275,7 +275,7 @@ namespace IPress.Helpers
 
                 gfx.DrawLine(XPens.Black, paddingLeft, endReportHight + gfx.PageSize.Height * 0.06027667, paddingLeft + contentWidth, endReportHight + gfx.PageSize.Height * 0.06027667);
 
-                for (int i = 0; i < Math.Ceiling(projectData.projectSteps.SelectMany(p => p.structProjectStepDatas).LongCount() / 220d); i++)
+                for (int i = 0; i < Math.Ceiling(projectStepRow.row.LongCount() / 220d); i++)
                 {
                     page = document.AddPage();
                     page.Size = PageSize.A4;
@@ -429,7 +429,7 @@ namespace IPress.Helpers
             gfx.DrawImage(logo, new XPoint(gfx.PageSize.Width * 0.69, posY));
 
             headerTextFormatter.DrawString(
-                ProjectProtocolResources.DataCaptured + ": " + dateTime.ToString("yyyy'/'MM'/'dd") + ": " + ProjectProtocolResources.Hrs + Environment.NewLine
+                ProjectProtocolResources.DataCaptured + ": " + dateTime.ToString("yyyy'/'MM'/'dd', 'HH':'mm") + " " + ProjectProtocolResources.Hrs + Environment.NewLine
                 + ProjectProtocolResources.Company + ": " + projectData.companyName,
                 PdfGenerator.fontPadding,
                 XBrushes.Black,
@@ -453,13 +453,13 @@ namespace IPress.Helpers
 
                 gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(236, 236, 236)), new XRect(paddingLeft, posY, contentWidth, rowHeight));
                 gfx.DrawString(
-                    ProjectProtocolResources.StartTime + ": " + projectData.creationDate.ToString("yyyy'/'MM'/'dd") + ": " + ProjectProtocolResources.Hrs,
+                    ProjectProtocolResources.StartTime + ": " + projectData.creationDate.ToString("yyyy'/'MM'/'dd', 'HH':'mm") + " " + ProjectProtocolResources.Hrs,
                     PdfGenerator.fontCellTable,
                     XBrushes.Black,
                     new XRect(paddingLeft + padding, posY, columnWidth * 1.1 + columnWidth, rowHeight),
                     XStringFormats.CenterLeft);
                 gfx.DrawString(
-                    ProjectProtocolResources.EndTime + ": " + projectData.closingDate.ToString("yyyy'/'MM'/'dd") + ": " + ProjectProtocolResources.Hrs,
+                    ProjectProtocolResources.EndTime + ": " + projectData.closingDate.ToString("yyyy'/'MM'/'dd', 'HH':'mm") + " " + ProjectProtocolResources.Hrs,
                     PdfGenerator.fontCellTable,
                     XBrushes.Black,
                     new XRect(paddingLeft + padding + columnWidth * 1.1 + columnWidth, posY, columnWidth + columnWidth * 0.9, rowHeight),

@@ -48,8 +48,16 @@ namespace IPress.Droid.DependencyService
             }
 
             Intent intent = new Intent(Intent.ActionView);
-            intent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(GetPath(fileName))), "application/pdf");
-            MainActivity.Instance.StartActivity(intent);
+            intent.SetDataAndType(GetUri(fileName), "application/pdf");
+            intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+            try
+            {
+                MainActivity.Instance.StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+                return false;
+            }
             return true;
         }
 
@@ -57,8 +65,17 @@ namespace IPress.Droid.DependencyService
         {
             Intent intent = new Intent(Intent.ActionSend);
             intent.SetType("application/pdf");
-            intent.PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(new Java.IO.File(GetPath(fileName))));
+            intent.PutExtra(Intent.ExtraStream, GetUri(fileName));
+            intent.AddFlags(ActivityFlags.GrantReadUriPermission);
             MainActivity.Instance.StartActivity(intent);
+        }
+
+        /// <summary>
+        /// The content URI through which another app reads the file (the FileProvider of the manifest, res/xml/file_paths.xml).
+        /// </summary>
+        private static Android.Net.Uri GetUri(string fileName)
+        {
+            return AndroidX.Core.Content.FileProvider.GetUriForFile(Android.App.Application.Context, Android.App.Application.Context.PackageName + ".fileprovider", new Java.IO.File(GetPath(fileName)));
         }
 
         private static string GetPath(string fileName)

@@ -2,6 +2,6 @@ namespace Zenmebex.API.DataTransferObjects.Zenmebex.V1
 {
     public class GetParameterRevisionDto : ParameterRevisionWithRevisionNumberDto
     {
-        public int RevisionNumber { get; set; }
+        public override int RevisionNumber { get; set; }
     }
 }

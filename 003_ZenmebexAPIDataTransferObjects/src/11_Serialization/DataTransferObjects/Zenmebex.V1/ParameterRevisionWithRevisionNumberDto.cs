@@ -4,6 +4,6 @@ namespace Zenmebex.API.DataTransferObjects.Zenmebex.V1
 {
     public class ParameterRevisionWithRevisionNumberDto : BaseParameterRevisionDto
     {
-        public int RevisionNumber { get; set; }
+        public virtual int RevisionNumber { get; set; }
     }
 }

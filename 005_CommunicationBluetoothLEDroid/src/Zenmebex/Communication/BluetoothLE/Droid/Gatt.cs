@@ -56,7 +56,7 @@ internal sealed class GattEventForwarder : BluetoothGattCallback
 
     public override void OnCharacteristicRead(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic, [GeneratedEnum] GattStatus status)
     {
-        Logger.WriteToLog($"Read Char {characteristic.Uuid} Data {BitConverter.ToString(characteristic.GetValue())}");
+        Logger.WriteToLog($"Read Char {characteristic.Uuid} Data {BitConverter.ToString(characteristic.GetValue() ?? new byte[0])}");
         var eventArgs = new CharacteristicUpdatedEventArgs(status == GattStatus.Success, characteristic.ToLECharacteristic());
         CharacteristicRead?.Invoke(this, eventArgs);
     }

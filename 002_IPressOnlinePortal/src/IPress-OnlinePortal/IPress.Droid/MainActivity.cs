@@ -78,7 +78,7 @@ namespace IPress.Droid
 		public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
 		{
 			bool isGranted = grantResults != null && grantResults.Length > 0 && grantResults[0] == Android.Content.PM.Permission.Granted;
-			m_requestPermissionsResult?.Invoke(this, new RequestPermissionsResult((int)requestCode, isGranted));
+			m_requestPermissionsResult?.Invoke(this, new RequestPermissionsResult(requestCode, isGranted));
 		}
 
 		public void OnDismiss(N.IDialogInterface dialog)
@@ -93,7 +93,7 @@ namespace IPress.Droid
 
 		protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, N.Intent data)
 		{
-			OnActivityResultReceived?.Invoke(this, new ActivityResult((int)requestCode, resultCode, data));
+			OnActivityResultReceived?.Invoke(this, new ActivityResult(requestCode, resultCode, data));
 		}
 		#endregion
 

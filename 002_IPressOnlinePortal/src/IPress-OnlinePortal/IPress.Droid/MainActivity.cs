@@ -8,7 +8,7 @@ using Zenmebex.Communication.BluetoothLE.Droid;
 using Xamarin.Forms.Platform.Android;
 using IPress.ViewModels;
 using System.Threading.Tasks;
-using N = Android.Content;
+using Android.Content;
 using AppResources = IPress.Resources.Resources;
 using System;
 using System.Diagnostics;
@@ -19,7 +19,7 @@ namespace IPress.Droid
     [Activity(MainLauncher = true,
         ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.UiMode | ConfigChanges.ScreenSize | ConfigChanges.SmallestScreenSize,
         Theme = "@style/MainTheme")]
-    public class MainActivity : FormsAppCompatActivity, N.IDialogInterfaceOnDismissListener, IActivityListener, IPermissionManager
+    public class MainActivity : FormsAppCompatActivity, IDialogInterfaceOnDismissListener, IActivityListener, IPermissionManager
 	{
 		#region Events
 		private event EventHandler<RequestPermissionsResult> m_requestPermissionsResult = null;
@@ -81,7 +81,7 @@ namespace IPress.Droid
 			m_requestPermissionsResult?.Invoke(this, new RequestPermissionsResult(requestCode, isGranted));
 		}
 
-		public void OnDismiss(N.IDialogInterface dialog)
+		public void OnDismiss(IDialogInterface dialog)
 		{
 			m_dismissDialog?.Invoke(this, new EventArgs());
 		}
@@ -91,7 +91,7 @@ namespace IPress.Droid
 			base.OnResume();
 		}
 
-		protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, N.Intent data)
+		protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
 		{
 			OnActivityResultReceived?.Invoke(this, new ActivityResult(requestCode, resultCode, data));
 		}
@@ -189,7 +189,7 @@ namespace IPress.Droid
 			AlertDialog.Builder builder = new AlertDialog.Builder(this);
 			builder.SetTitle(title);
 			builder.SetMessage(message);
-			builder.SetPositiveButton(buttonText, (N.IDialogInterfaceOnClickListener)null);
+			builder.SetPositiveButton(buttonText, (IDialogInterfaceOnClickListener)null);
             builder.SetOnDismissListener(this);
 
             TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();

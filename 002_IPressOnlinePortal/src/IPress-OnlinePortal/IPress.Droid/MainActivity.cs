@@ -219,7 +219,7 @@ namespace IPress.Droid
 		private async Task EnsureBluetoothAccessGranted()
 		{
 			// Bluetooth access via location is required below Android 12 (API 31)
-			if ((int)Build.VERSION.SdkInt < 31 || HasPermission(Android.Manifest.Permission.BluetoothScan) && HasPermission(Android.Manifest.Permission.BluetoothConnect))
+			if (Build.VERSION.SdkInt < BuildVersionCodes.S || HasPermission(Android.Manifest.Permission.BluetoothScan) && HasPermission(Android.Manifest.Permission.BluetoothConnect))
 			{
 				return;
 			}
@@ -240,13 +240,12 @@ namespace IPress.Droid
 		/// </summary>
 		private async Task EnsureLocationAccessGranted()
 		{
-			static bool hasSdkVersion(int version)
+			static bool hasSdkVersion(BuildVersionCodes version)
 			{
-				int value = (int)Build.VERSION.SdkInt;
-				return value >= version;
+				return Build.VERSION.SdkInt >= version;
 			}
 
-			if (hasSdkVersion(29) && HasPermission(Android.Manifest.Permission.AccessFineLocation) == false)  // --> Android 10 (API 29) or higher
+			if (hasSdkVersion(BuildVersionCodes.Q) && HasPermission(Android.Manifest.Permission.AccessFineLocation) == false)  // --> Android 10 (API 29) or higher
 			{
 				await ShowOkAsync(AppResources.Information, AppResources.LocationAccessNeeded, AppResources.OK);
 
@@ -256,7 +255,7 @@ namespace IPress.Droid
 					await ShowOkAsync(AppResources.Error, AppResources.LocationAccessNotGranted, AppResources.OK);
 				}
 			}
-			else if (hasSdkVersion(23) && HasPermission(Android.Manifest.Permission.AccessCoarseLocation) == false) // --> Android 6.0 (API 23) or higher 
+			else if (hasSdkVersion(BuildVersionCodes.M) && HasPermission(Android.Manifest.Permission.AccessCoarseLocation) == false) // --> Android 6.0 (API 23) or higher 
 			{
 				await ShowOkAsync(AppResources.Information, AppResources.LocationAccessNeeded, AppResources.OK);
 
@@ -266,7 +265,7 @@ namespace IPress.Droid
 					await ShowOkAsync(AppResources.Error, AppResources.LocationAccessNotGranted, AppResources.OK);
 				}
 			}
-			else if (hasSdkVersion(31) && (HasPermission(Android.Manifest.Permission.BluetoothScan) == false || HasPermission(Android.Manifest.Permission.BluetoothConnect) == false)) // --> Android 12 (API 31) or higher 
+			else if (hasSdkVersion(BuildVersionCodes.S) && (HasPermission(Android.Manifest.Permission.BluetoothScan) == false || HasPermission(Android.Manifest.Permission.BluetoothConnect) == false)) // --> Android 12 (API 31) or higher 
 			{
 				await ShowOkAsync(AppResources.Information, AppResources.BluetoothAccessNeeded, AppResources.OK);
 
@@ -301,7 +300,7 @@ namespace IPress.Droid
 
         public void UpdateStatusBarColor(byte alpha, byte red, byte blue, byte green)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Android.Views.Window window = MainActivity.Instance.Window;
                 window.ClearFlags(WindowManagerFlags.TranslucentStatus);

@@ -45,7 +45,7 @@ namespace IPress.Droid.DependencyService
 
         public void ShowToast(string message, int duration)
         {
-            Android.Widget.Toast.MakeText(MainActivity.Instance, message, duration == 1 ? Android.Widget.ToastLength.Long : Android.Widget.ToastLength.Short).Show();
+            Android.Widget.Toast.MakeText(MainActivity.Instance, message, duration == Toast.ToastLongDuration ? Android.Widget.ToastLength.Long : Android.Widget.ToastLength.Short).Show();
         }
     }
 }

@@ -2,7 +2,8 @@ using System;
 
 namespace Zenmebex.API.DataTransferObjects.Zenmebex.V1
 {
-    public class CreateToolDto        {       
+    public class CreateToolDto
+    {
         public int? OrderNumber { get; set; }
     
         public int? AssemblyLine { get; set; }

@@ -65,7 +65,6 @@ namespace Zenmebex.Communication.BluetoothLE
         public async Task RequestEnableBluetoothAsync()
         {
             IsBluetoothEnabled = await this.RequestEnableBluetoothInternal();
-            return;
         }
 
         #region RaiseEvents

@@ -80,8 +80,7 @@ namespace Zenmebex.Communication.BluetoothLE
             if (State != DeviceState.Connected)
                 throw new InvalidOperationException("Must connect to device first");
 
-            var connection = Connection;
-            return await connection.SupportsService(this, guid);
+            return await Connection.SupportsService(this, guid);
         }
         #region handlers
         private void Connection_OnConnected(object sender, EventArgs args)

@@ -13,9 +13,9 @@ namespace Zenmebex.Communication.BluetoothLE
         }
 
         public DateTime LastDiscovered { get { return _lastDiscovered; } }
-        void UpdateLastDiscovered(DateTime lastEcho)
+        void UpdateLastDiscovered(DateTime lastDiscovered)
         {
-            _lastDiscovered = lastEcho;
+            _lastDiscovered = lastDiscovered;
         }
 
         public IBluetoothLEDevice Device { get { return _device; } }

@@ -45,20 +45,20 @@ namespace Zenmebex.Communication.BluetoothLE
 
         public static string GetString(byte[] bytes, EncodingType encoding)
         {
-            byte[] utf8Bytes;
+            byte[] unicodeBytes;
             switch (encoding)
             {
                 case EncodingType.ASCII:
-                    utf8Bytes = EncodingHelper.AsciiToUnicode(bytes);
+                    unicodeBytes = EncodingHelper.AsciiToUnicode(bytes);
                     break;
                 case EncodingType.Unicode:
-                    utf8Bytes = bytes;
+                    unicodeBytes = bytes;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException("encoding");
             }
 
-            return Encoding.Unicode.GetString(utf8Bytes, 0, utf8Bytes.Length);
+            return Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length);
         }
 
         public static bool TryGetString(byte[] bytes, EncodingType encoding,out string result)
@@ -66,8 +66,7 @@ namespace Zenmebex.Communication.BluetoothLE
             result = null;
             try
             {
-                string data = GetString(bytes, encoding);
-                result = data;
+                result = GetString(bytes, encoding);
                 return true;
             }
             catch

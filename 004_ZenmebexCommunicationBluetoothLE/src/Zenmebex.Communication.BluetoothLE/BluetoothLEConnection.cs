@@ -63,7 +63,7 @@ namespace Zenmebex.Communication.BluetoothLE
         public async Task<byte[]> ReadValueAsync(IBluetoothLECharacteristic characteristic)
         {
             var tcs = new TaskCompletionSource<byte[]>();
-            var cts = tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
+            tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
             EventHandler<CharacteristicUpdatedEventArgs> callback = (sender, args) =>
             {
                 if (args.Characteristic != null && args.Characteristic.Uuid == characteristic.Uuid)
@@ -99,7 +99,7 @@ namespace Zenmebex.Communication.BluetoothLE
         public async Task WriteValueAsync(IBluetoothLECharacteristic characteristic, byte[] value, bool withResponse)
         {
             var tcs = new TaskCompletionSource<object>();
-            var cts = tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
+            tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
             EventHandler<CharacteristicUpdatedEventArgs> callback = (sender, args) =>
             {
                 if (args.Characteristic.Uuid == characteristic.Uuid)
@@ -159,7 +159,7 @@ namespace Zenmebex.Communication.BluetoothLE
         public async Task SubscribeCharacteristicAsync(SubscriptionType subscriptionType, IBluetoothLECharacteristic characteristic, Action<byte[]> callback)
         {
             var tcs = new TaskCompletionSource<bool>();
-            var cts = tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
+            tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
             EventHandler<DescriptorUpdatedEventArgs> handler = (sender, args) =>
             {
                 tcs.TrySetResult(true);
@@ -190,7 +190,7 @@ namespace Zenmebex.Communication.BluetoothLE
         public async Task UnsubscribeCharacteristicAsync(IBluetoothLECharacteristic characteristic)
         {
             var tcs = new TaskCompletionSource<bool>();
-            var cts = tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
+            tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
             EventHandler<DescriptorUpdatedEventArgs> handler = (sender, args) =>
             {
                 tcs.TrySetResult(true);
@@ -218,7 +218,7 @@ namespace Zenmebex.Communication.BluetoothLE
             serviceUuid = serviceUuid.ToLowerInvariant();
 
             var tcs = new TaskCompletionSource<IBluetoothLEService>();
-            var cts = tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
+            tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
 
             EventHandler<ServicesDiscoveredEventArgs> callback = (sender, args) =>
             {
@@ -246,7 +246,7 @@ namespace Zenmebex.Communication.BluetoothLE
         public async Task<bool> SupportsService(IBluetoothLEDevice device, string serviceUuid)
         {
             var tcs = new TaskCompletionSource<bool>();
-            var cts = tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
+            tcs.AddTimeout(Constants.DefaultBluetoothCommandTimeout);
 
             EventHandler<ServicesDiscoveredEventArgs> callback = (sender, args) =>
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Threading.Tasks;
 using Android.Bluetooth;
 using Android.Bluetooth.LE;
 using Android.OS;
@@ -7,19 +6,6 @@ using Android.Runtime;
 using Zenmebex.Logging;
 using Zenmebex.Communication.BluetoothLE;
 using Zenmebex.Communication.BluetoothLE.Droid;
-
-namespace Zenmebex.Communication.BluetoothLE.Droid
-{
-    public interface IPermissionManager
-    {
-        bool HasPermission(string permission);
-        Task<bool> RequestPermissionAsync(string permission);
-    }
-    public interface IActivityListener
-    {
-        event EventHandler<ActivityResult> OnActivityResultReceived;
-    }
-}
 
 internal sealed class ScanResultForwarder : Android.Bluetooth.LE.ScanCallback
 {

@@ -1,0 +1,9 @@
+using System;
+
+namespace Zenmebex.Communication.BluetoothLE.Droid
+{
+    public interface IActivityListener
+    {
+        event EventHandler<ActivityResult> OnActivityResultReceived;
+    }
+}

@@ -8,19 +8,19 @@ using Object = Java.Lang.Object;
 
 internal sealed class LegacyScanForwarder : Object, BluetoothAdapter.ILeScanCallback
 {
-    private readonly BluetoothLEAdapter _device;
+    private readonly BluetoothLEAdapter _adapter;
 
-    public LegacyScanForwarder(BluetoothLEAdapter device)
+    public LegacyScanForwarder(BluetoothLEAdapter adapter)
     {
-        _device = device;
+        _adapter = adapter;
     }
 
     public void OnLeScan(BluetoothDevice device, int rssi, byte[] scanRecord)
     {
         var uuids = device.GetUuids();
 
-        var args = new DeviceDiscoveredEventArgs(device.ToLEDevice(_device, rssi), scanRecord);
+        var args = new DeviceDiscoveredEventArgs(device.ToLEDevice(_adapter, rssi), scanRecord);
 
-        _device.HandleDeviceDiscovered(this, args);
+        _adapter.HandleDeviceDiscovered(this, args);
     }
 }

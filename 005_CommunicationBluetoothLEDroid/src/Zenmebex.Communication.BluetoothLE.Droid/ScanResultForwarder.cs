@@ -9,20 +9,20 @@ using Zenmebex.Communication.BluetoothLE.Droid;
 
 internal sealed class ScanResultForwarder : Android.Bluetooth.LE.ScanCallback
 {
-    private readonly BluetoothLEAdapter _device;
-    public ScanResultForwarder(BluetoothLEAdapter device)
+    private readonly BluetoothLEAdapter _adapter;
+    public ScanResultForwarder(BluetoothLEAdapter adapter)
     {
-        _device = device;
+        _adapter = adapter;
     }
     public override void OnScanResult([GeneratedEnum] ScanCallbackType callbackType, ScanResult result)
     {
-        var dev = new DeviceDiscoveredEventArgs(result.ToLEDevice(_device), result.ScanRecord.GetBytes());
+        var args = new DeviceDiscoveredEventArgs(result.ToLEDevice(_adapter), result.ScanRecord.GetBytes());
 
-        _device.HandleDeviceDiscovered(this, dev);
+        _adapter.HandleDeviceDiscovered(this, args);
     }
 
     public override void OnScanFailed([GeneratedEnum] ScanFailure errorCode)
     {
-        _device.HandleScanFailure(errorCode);
+        _adapter.HandleScanFailure(errorCode);
     }
 }

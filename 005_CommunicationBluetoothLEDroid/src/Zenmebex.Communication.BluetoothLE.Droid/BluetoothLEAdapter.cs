@@ -75,7 +75,7 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             var gatt = new Gatt();
             var tcs = new TaskCompletionSource<GattConnectionResult>();
 
-            var cts = tcs.AddTimeout(10000);
+            tcs.AddTimeout(10000);
             EventHandler connected = (s, e) => tcs.TrySetResult(new GattConnectionResult(gatt));
             EventHandler disconnected = (s, e) => tcs.TrySetResult(new GattConnectionResult(new[] { "Disconnected" }));
 

@@ -17,8 +17,6 @@ internal sealed class LegacyScanForwarder : Object, BluetoothAdapter.ILeScanCall
 
     public void OnLeScan(BluetoothDevice device, int rssi, byte[] scanRecord)
     {
-        var uuids = device.GetUuids();
-
         var args = new DeviceDiscoveredEventArgs(device.ToLEDevice(_adapter, rssi), scanRecord);
 
         _adapter.HandleDeviceDiscovered(this, args);

@@ -134,11 +134,11 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
                     settingsBuilder.SetReportDelay(0);
                 var settings = settingsBuilder.Build();
 
-                adapter.BluetoothLeScanner.StartScan((IList<Android.Bluetooth.LE.ScanFilter>)filters, settings, (Android.Bluetooth.LE.ScanCallback)scanCallbackNewApi);
+                adapter.BluetoothLeScanner.StartScan(filters, settings, scanCallbackNewApi);
             }
             else
             {
-                adapter.StartLeScan((BluetoothAdapter.ILeScanCallback)this.scanCallbackLegacy);
+                adapter.StartLeScan(this.scanCallbackLegacy);
             }
         }
 
@@ -148,11 +148,11 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
 
             if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
-                adapter.BluetoothLeScanner.StopScan((Android.Bluetooth.LE.ScanCallback)this.scanCallbackNewApi);
+                adapter.BluetoothLeScanner.StopScan(this.scanCallbackNewApi);
             }
             else
             {
-                adapter.StopLeScan((BluetoothAdapter.ILeScanCallback)this.scanCallbackLegacy);
+                adapter.StopLeScan(this.scanCallbackLegacy);
             }
         }
 

@@ -75,7 +75,7 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             var gatt = new Gatt();
             var tcs = new TaskCompletionSource<GattConnectionResult>();
 
-            tcs.AddTimeout(10000);
+            tcs.AddTimeout(Constants.DefaultBluetoothConnectionTimeout);
             EventHandler connected = (s, e) => tcs.TrySetResult(new GattConnectionResult(gatt));
             EventHandler disconnected = (s, e) => tcs.TrySetResult(new GattConnectionResult(new[] { "Disconnected" }));
 

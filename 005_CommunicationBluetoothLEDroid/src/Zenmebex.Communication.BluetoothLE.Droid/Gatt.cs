@@ -84,7 +84,7 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
 
             _bluetoothGatt.SetCharacteristicNotification(nativeCharacteristic, true);
 
-            var descriptor = nativeCharacteristic.GetDescriptor(Java.Util.UUID.FromString("00002902-0000-1000-8000-00805f9b34fb"));
+            var descriptor = nativeCharacteristic.GetDescriptor(Java.Util.UUID.FromString(Constants.ClientCharacteristicConfigurationDescriptorUuid));
 
             switch (subscriptionType)
             {
@@ -109,7 +109,7 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
 
             _bluetoothGatt.SetCharacteristicNotification(nativeCharacteristic, false);
 
-            var descriptor = nativeCharacteristic.GetDescriptor(Java.Util.UUID.FromString("00002902-0000-1000-8000-00805f9b34fb"));
+            var descriptor = nativeCharacteristic.GetDescriptor(Java.Util.UUID.FromString(Constants.ClientCharacteristicConfigurationDescriptorUuid));
             descriptor.SetValue(BluetoothGattDescriptor.DisableNotificationValue.ToArray());
 
             _bluetoothGatt.WriteDescriptor(descriptor);

@@ -35,12 +35,12 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             CheckForConnection(false);
 
             _callback = new GattEventForwarder(this);
-            _callback.AddCharacteristicChangedHandler(new EventHandler<GattConnectionStateChangedEventArgs>(HandleCallback));
-            _callback.AddCharacteristicChangedHandler(new EventHandler<ServicesDiscoveredEventArgs>(HandleCallback));
+            _callback.AddConnectionStateChangedHandler(new EventHandler<GattConnectionStateChangedEventArgs>(HandleCallback));
+            _callback.AddServicesDiscoveredHandler(new EventHandler<ServicesDiscoveredEventArgs>(HandleCallback));
             _callback.AddCharacteristicChangedHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleCallback));
             _callback.AddCharacteristicReadHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleSubscriptionCallback));
             _callback.AddCharacteristicWrittenHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleSubscriptionWriteCallback));
-            _callback.AddCharacteristicChangedHandler(new EventHandler<DescriptorUpdatedEventArgs>(HandleCallback));
+            _callback.AddDescriptorWrittenHandler(new EventHandler<DescriptorUpdatedEventArgs>(HandleCallback));
 
             _bluetoothGatt = device.ConnectGatt(context, false, _callback);
             _deviceConntectionEstablished = true;

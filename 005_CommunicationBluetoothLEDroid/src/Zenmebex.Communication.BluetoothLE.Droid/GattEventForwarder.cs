@@ -89,22 +89,22 @@ internal sealed class GattEventForwarder : BluetoothGattCallback
         DescriptorWritten?.Invoke(this, eventArgs);
     }
 
-    internal void AddCharacteristicChangedHandler(EventHandler<GattConnectionStateChangedEventArgs> handler)
+    internal void AddConnectionStateChangedHandler(EventHandler<GattConnectionStateChangedEventArgs> handler)
     {
         ConnectionStateChanged += handler;
     }
 
-    internal void RemoveCharacteristicChangedHandler(EventHandler<GattConnectionStateChangedEventArgs> handler)
+    internal void RemoveConnectionStateChangedHandler(EventHandler<GattConnectionStateChangedEventArgs> handler)
     {
         ConnectionStateChanged -= handler;
     }
 
-    internal void AddCharacteristicChangedHandler(EventHandler<ServicesDiscoveredEventArgs> handler)
+    internal void AddServicesDiscoveredHandler(EventHandler<ServicesDiscoveredEventArgs> handler)
     {
         ServicesDiscovered += handler;
     }
 
-    internal void RemoveCharacteristicChangedHandler(EventHandler<ServicesDiscoveredEventArgs> handler)
+    internal void RemoveServicesDiscoveredHandler(EventHandler<ServicesDiscoveredEventArgs> handler)
     {
         ServicesDiscovered -= handler;
     }
@@ -139,12 +139,12 @@ internal sealed class GattEventForwarder : BluetoothGattCallback
         CharacteristicWritten -= handler;
     }
 
-    internal void AddCharacteristicChangedHandler(EventHandler<DescriptorUpdatedEventArgs> handler)
+    internal void AddDescriptorWrittenHandler(EventHandler<DescriptorUpdatedEventArgs> handler)
     {
         DescriptorWritten += handler;
     }
 
-    internal void RemoveCharacteristicChangedHandler(EventHandler<DescriptorUpdatedEventArgs> handler)
+    internal void RemoveDescriptorWrittenHandler(EventHandler<DescriptorUpdatedEventArgs> handler)
     {
         DescriptorWritten -= handler;
     }

@@ -11,12 +11,12 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
     {
         private BluetoothGatt _bluetoothGatt;
         private GattEventForwarder _callback;
-        private bool _deviceConntectionEstablished;
+        private bool _deviceConnectionEstablished;
         private IEnumerable<IBluetoothLEService> _discoveredServices = new IBluetoothLEService[0];
 
         public Gatt()
         {
-            _deviceConntectionEstablished = false;
+            _deviceConnectionEstablished = false;
         }
 
         public event EventHandler OnConnected;
@@ -38,12 +38,12 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             _callback.AddConnectionStateChangedHandler(new EventHandler<GattConnectionStateChangedEventArgs>(HandleCallback));
             _callback.AddServicesDiscoveredHandler(new EventHandler<ServicesDiscoveredEventArgs>(HandleCallback));
             _callback.AddCharacteristicChangedHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleCallback));
-            _callback.AddCharacteristicReadHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleSubscriptionCallback));
-            _callback.AddCharacteristicWrittenHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleSubscriptionWriteCallback));
+            _callback.AddCharacteristicReadHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleReadCallback));
+            _callback.AddCharacteristicWrittenHandler(new EventHandler<CharacteristicUpdatedEventArgs>(HandleWriteCallback));
             _callback.AddDescriptorWrittenHandler(new EventHandler<DescriptorUpdatedEventArgs>(HandleCallback));
 
             _bluetoothGatt = device.ConnectGatt(context, false, _callback);
-            _deviceConntectionEstablished = true;
+            _deviceConnectionEstablished = true;
         }
 
 
@@ -53,7 +53,7 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
 
             _bluetoothGatt.Disconnect();
             _bluetoothGatt.Close();
-            _deviceConntectionEstablished = false;
+            _deviceConnectionEstablished = false;
         }
 
         public void DiscoverServices()
@@ -131,10 +131,10 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
 
         private void CheckForConnection(bool establishedConnection = true)
         {
-            if (_deviceConntectionEstablished && !establishedConnection)
+            if (_deviceConnectionEstablished && !establishedConnection)
                 throw new InvalidOperationException("Connection is already established");
 
-            if (!_deviceConntectionEstablished && establishedConnection)
+            if (!_deviceConnectionEstablished && establishedConnection)
                 throw new InvalidOperationException("Connection hasn't been established");
         }
 
@@ -157,12 +157,12 @@ namespace Zenmebex.Communication.BluetoothLE.Droid
             OnCharacteristicValueUpdate?.Invoke(this, e);
         }
 
-        private void HandleSubscriptionCallback(object sender, CharacteristicUpdatedEventArgs e)
+        private void HandleReadCallback(object sender, CharacteristicUpdatedEventArgs e)
         {
             OnCharacteristicValueRead?.Invoke(this, e);
         }
 
-        private void HandleSubscriptionWriteCallback(object sender, CharacteristicUpdatedEventArgs e)
+        private void HandleWriteCallback(object sender, CharacteristicUpdatedEventArgs e)
         {
             OnCharacteristicValueWrite?.Invoke(this, e);
         }

@@ -84,19 +84,19 @@ internal sealed class SerialTaskQueue
 internal sealed class RawPacket
 {
     readonly byte[] payload;
-    readonly int length;
-    public RawPacket(byte[] payload, int length)
+    readonly int timeout;
+    public RawPacket(byte[] payload, int timeout)
     {
         this.payload = payload;
-        this.length = length;
+        this.timeout = timeout;
     }
     public byte[] GetPayload()
     {
         return payload;
     }
-    public int GetLength()
+    public int GetTimeout()
     {
-        return length;
+        return timeout;
     }
 }
 

@@ -136,7 +136,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
       while (_sendRequestBuffer.HasItems() && _rxCredits > 0)
       {
         RawPacket request = _sendRequestBuffer.Dequeue();
-        QueueSendData(request.GetPayload(), request.GetLength());
+        QueueSendData(request.GetPayload(), request.GetTimeout());
       }
     }
 

@@ -143,7 +143,7 @@ internal sealed class ChainedTaskRunner
         carrier.Callback = action;
         lock (syncRoot)
         {
-            current = current.ContinueWith(s => carrier.Callback(), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
+            current = current.ContinueWith(antecedent => carrier.Callback(), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
             return current;
         }
     }
@@ -163,12 +163,12 @@ internal sealed class ChainedTaskRunner
 
         public System.Action Callback;
     }
-    sealed class FuncHolder<T0>
+    sealed class FuncHolder<T>
     {
 
-        public System.Func<T0> Producer;
+        public System.Func<T> Producer;
 
-        internal T0 RunProducer(Task s)
+        internal T RunProducer(Task antecedent)
         {
             return Producer();
         }

@@ -58,10 +58,9 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
 
         protected override byte[] GetCommandDataBytes()
         {
-            byte action = (byte)Action;
             return new byte[]
             {
-                action,
+                (byte)Action,
             };
         }
 
@@ -551,7 +550,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
 
             IsInRealtimeMode = ((temp & 0x80) != 0x80);
 
-            ControlWordAction = (DeviceState)(byte)(temp & 0x03);
+            ControlWordAction = (DeviceState)(temp & 0x03);
         }
 
         public enum DeviceState : byte
@@ -758,7 +757,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
         {
             var data = EncodingHelper.AsciiToUnicode(GetDataBytes());
 
-            string result = System.Text.Encoding.Unicode.GetString(data, 0, (int)data.Length);
+            string result = System.Text.Encoding.Unicode.GetString(data, 0, data.Length);
 
             Success = (result.Equals(@"OK", System.StringComparison.OrdinalIgnoreCase));
         }
@@ -794,7 +793,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
         {
             var data = EncodingHelper.AsciiToUnicode(GetDataBytes());
 
-            string result = System.Text.Encoding.Unicode.GetString(data, 0, (int)data.Length);
+            string result = System.Text.Encoding.Unicode.GetString(data, 0, data.Length);
 
             Success = (result.Equals(@"OK", System.StringComparison.OrdinalIgnoreCase));
         }

@@ -155,7 +155,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
                 throw new System.ArgumentOutOfRangeException(@"profileIndex");
             }
 
-            return new ZenmebexToolCommandReadData<Zenmebex.Communication.BluetoothLE.TerminalIO.DataStructure.UserProfile>((ZenmebexToolResponseReadDataType)(byte)(0x10 + ((byte)profileIndex)), 0);
+            return new ZenmebexToolCommandReadData<Zenmebex.Communication.BluetoothLE.TerminalIO.DataStructure.UserProfile>(ZenmebexToolResponseReadDataType.UserProfile0 + (byte)profileIndex, 0);
         }
 
         public static ZenmebexToolCommandReadData<Zenmebex.Communication.BluetoothLE.TerminalIO.DataStructure.UserProfileParameter> GetMinValuesCommand()

@@ -544,13 +544,13 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
         {
             var data = GetDataBytes();
 
-            var temp = data[0];
+            var state = data[0];
 
             var response = System.BitConverter.ToInt16(data, 1);
 
-            IsInRealtimeMode = ((temp & 0x80) != 0x80);
+            IsInRealtimeMode = ((state & 0x80) != 0x80);
 
-            ControlWordAction = (DeviceState)(temp & 0x03);
+            ControlWordAction = (DeviceState)(state & 0x03);
         }
 
         public enum DeviceState : byte

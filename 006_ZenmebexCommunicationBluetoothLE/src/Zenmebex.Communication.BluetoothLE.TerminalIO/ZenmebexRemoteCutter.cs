@@ -89,7 +89,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
                 try
                 {
                     realtimeResponse =
-                        await SendCommandAsync(new ZenmebexToolCommandRealtimeMode(), 2000);
+                        await SendCommandAsync(new ZenmebexToolCommandRealtimeMode(), Constants.DefaultZenmebexCommandTimeout);
 
                     if (realtimeResponse.Success)
                     {
@@ -133,7 +133,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
             // services command is sended as a last command, when not in controlword readtimeout!
             try
             {
-                await SendCommandAsync(new ZenmebexToolCommandServiceMode(), 2000);
+                await SendCommandAsync(new ZenmebexToolCommandServiceMode(), Constants.DefaultZenmebexCommandTimeout);
             }
             catch (Exception exc)
             {

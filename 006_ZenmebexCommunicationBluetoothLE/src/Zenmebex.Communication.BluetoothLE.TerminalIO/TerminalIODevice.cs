@@ -33,12 +33,12 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
     public TerminalIODevice(IBluetoothLEDevice device, TerminalIOConnection connection)
     {
       _connection = connection;
-      OnConnectionChanged(false);
+      SetBusy(false);
       _connection.GetConnection().OnConnected += OnDeviceConnected;
       _connection.GetConnection().OnDisconnected += OnDeviceDisconnected;
     }
 
-    private void OnConnectionChanged(bool busy)
+    private void SetBusy(bool busy)
     {
       _busy = busy;
     }
@@ -56,7 +56,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         throw new InvalidOperationException("Tried to send another command while already waiting for response");
       }
 
-      OnConnectionChanged(true);
+      SetBusy(true);
 
       //Objekt für die Antwort erzeugen
       var completionSource = new TaskCompletionSource<T>();
@@ -144,7 +144,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
       finally
       {
         _connection.OnDataReceived -= dataReceivedHandler;
-        OnConnectionChanged(false);
+        SetBusy(false);
       }
     }
 

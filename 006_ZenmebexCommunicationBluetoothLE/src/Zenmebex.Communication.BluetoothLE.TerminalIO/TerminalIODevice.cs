@@ -138,8 +138,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
 
         //Wenn keine Antwort gilt der Befehl als nicht verarbeitet
         cancellation = completionSource.AddTimeout(sendTimeout);
-        var result = await completionSource.Task;
-        return result;
+        return await completionSource.Task;
       }
       finally
       {

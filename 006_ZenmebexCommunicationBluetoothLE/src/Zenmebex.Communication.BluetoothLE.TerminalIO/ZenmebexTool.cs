@@ -168,14 +168,14 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         /// <returns>The user profiles async.</returns>
         private async Task<IEnumerable<UserProfile>> GetUserProfilesInnerAsync()
         {
-            List<UserProfile> profiles = new List<UserProfile>();
+            List<UserProfile> userProfiles = new List<UserProfile>();
             for (int id = 0; id < 5; id++)
             {
                 var response = await SendCommandAsync(ZenmebexToolCommandReadData.GetUserProfileCommand(id), 5, 500, 100);
-                profiles.Add(response.Data);
+                userProfiles.Add(response.Data);
             }
 
-            return profiles;
+            return userProfiles;
         }
 
         /// <summary>

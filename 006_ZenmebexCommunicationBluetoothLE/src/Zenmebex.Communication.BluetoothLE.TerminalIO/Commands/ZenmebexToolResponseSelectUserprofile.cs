@@ -50,9 +50,9 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO.Commands
 
             this.UserProfileIndex = data[0];
 
-            var @string = EncodingHelper.GetString(data.Skip(1).Take(data.Length - 2).ToArray(), EncodingType.ASCII);
+            var str = EncodingHelper.GetString(data.Skip(1).Take(data.Length - 2).ToArray(), EncodingType.ASCII);
 
-            this.Success = @string.Equals("OK", StringComparison.OrdinalIgnoreCase);
+            this.Success = str.Equals("OK", StringComparison.OrdinalIgnoreCase);
         }
     }
 }

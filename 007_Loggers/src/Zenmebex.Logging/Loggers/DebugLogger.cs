@@ -16,7 +16,7 @@ namespace Zenmebex.Logging
 
         public static void Init(LogLevel logLevel)
         {
-            if (!Logger.GetLogger().Any(l => l is DebugLogger))
+            if (!Logger.GetLoggers().Any(l => l is DebugLogger))
             {
                 Logger.Register(new DebugLogger(logLevel));
             }
@@ -51,8 +51,7 @@ namespace Zenmebex.Logging
 
         private string FormatMessage(string logMessage, LogLevel logLevel)
         {
-            var currentTime = System.DateTime.Now;
-            return Environment.NewLine + currentTime.ToString("yyyy-MM-dd HH:mm:ss.fff") + " | " + logLevel.ToString() + Environment.NewLine + logMessage;
+            return Environment.NewLine + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " | " + logLevel.ToString() + Environment.NewLine + logMessage;
         }
 
         private string FormatMemberNames(string memberName, string sourceFilePath, int sourceLineNumber)

@@ -8,19 +8,19 @@ namespace Zenmebex.Logging
     {   
         private static ICollection<Logger> loggers = new List<Logger>();
 
-        public static IEnumerable<Logger> GetLogger()
+        public static IEnumerable<Logger> GetLoggers()
         {
             return loggers;
         }    
 
-        protected static void Register(Logger loggger)
+        protected static void Register(Logger logger)
         {
-            loggers.Add(loggger);
+            loggers.Add(logger);
         }
 
         public static void WriteToLog(string message, LogLevel logLevel = LogLevel.Information, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
-            foreach (var logger in GetLogger())
+            foreach (var logger in GetLoggers())
             {
                 logger.Add(message, logLevel, memberName, sourceFilePath, sourceLineNumber);
             }
@@ -28,7 +28,7 @@ namespace Zenmebex.Logging
 
         public static void WriteToLog(Exception ex, LogLevel logLevel = LogLevel.Error, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
-            foreach (var logger in GetLogger())
+            foreach (var logger in GetLoggers())
             {
                 logger.Add(ex, logLevel, memberName, sourceFilePath, sourceLineNumber);
             }

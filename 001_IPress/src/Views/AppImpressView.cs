@@ -11,23 +11,23 @@ namespace IPress.Views
 
         private void InitializeComponent()
         {
-            this.SetDynamicResource(VisualElement.BackgroundColorProperty, h.ee(-1892929283));
+            this.SetDynamicResource(VisualElement.BackgroundColorProperty, AppImpressViewStrings.Get(-1892929283));
             this.BindingContext = new global::IPress.ViewModels.ImpressViewModel();
 
             var heightConverter = new GridLengthTypeConverter();
             var root = new Grid();
-            root.RowDefinitions.Add(new RowDefinition { Height = (GridLength)heightConverter.ConvertFromInvariantString(h.ee(-1892910585)) });
-            root.RowDefinitions.Add(new RowDefinition { Height = (GridLength)heightConverter.ConvertFromInvariantString(h.ee(-1892931690)) });
+            root.RowDefinitions.Add(new RowDefinition { Height = (GridLength)heightConverter.ConvertFromInvariantString(AppImpressViewStrings.Get(-1892910585)) });
+            root.RowDefinitions.Add(new RowDefinition { Height = (GridLength)heightConverter.ConvertFromInvariantString(AppImpressViewStrings.Get(-1892931690)) });
 
             var headerLabel = new Label();
             var headerTranslation = new TranslateExtension();
-            headerTranslation.Key = h.ee(-1892936025);
-            headerTranslation.Casing = h.ee(-1892931703);
+            headerTranslation.Key = AppImpressViewStrings.Get(-1892936025);
+            headerTranslation.Casing = AppImpressViewStrings.Get(-1892931703);
             headerLabel.Text = (string)((global::Xamarin.Forms.Xaml.IMarkupExtension)headerTranslation).ProvideValue(null);
-            headerLabel.SetDynamicResource(VisualElement.StyleProperty, h.ee(-1892926398));
+            headerLabel.SetDynamicResource(VisualElement.StyleProperty, AppImpressViewStrings.Get(-1892926398));
 
             var header = new ContentView();
-            header.SetDynamicResource(VisualElement.BackgroundColorProperty, h.ee(-1892929283));
+            header.SetDynamicResource(VisualElement.BackgroundColorProperty, AppImpressViewStrings.Get(-1892929283));
             header.Content = headerLabel;
             root.Children.Add(header);
 
@@ -37,14 +37,14 @@ namespace IPress.Views
 
             var titleLabel = new Label();
             var titleTranslation = new TranslateExtension();
-            titleTranslation.Key = h.ee(-1892935497);
+            titleTranslation.Key = AppImpressViewStrings.Get(-1892935497);
             titleLabel.Text = (string)((global::Xamarin.Forms.Xaml.IMarkupExtension)titleTranslation).ProvideValue(null);
-            titleLabel.SetDynamicResource(VisualElement.StyleProperty, h.ee(-1892926214));
+            titleLabel.SetDynamicResource(VisualElement.StyleProperty, AppImpressViewStrings.Get(-1892926214));
             body.Children.Add(titleLabel);
 
             var valueLabel = new Label();
-            valueLabel.SetBinding(Label.TextProperty, new Binding(h.ee(-1892910580)));
-            valueLabel.SetDynamicResource(VisualElement.StyleProperty, h.ee(-1892926214));
+            valueLabel.SetBinding(Label.TextProperty, new Binding(AppImpressViewStrings.Get(-1892910580)));
+            valueLabel.SetDynamicResource(VisualElement.StyleProperty, AppImpressViewStrings.Get(-1892926214));
             body.Children.Add(valueLabel);
 
             root.Children.Add(body);

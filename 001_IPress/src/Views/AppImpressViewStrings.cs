@@ -5,7 +5,7 @@ namespace IPress.Views
     /// <summary>
     /// The string table of <see cref="AppImpressView"/>: resource keys, row heights, casing and the binding path.
     /// </summary>
-    internal static class h
+    internal static class AppImpressViewStrings
     {
         private static readonly Dictionary<int, string> strings = new Dictionary<int, string>
         {
@@ -20,7 +20,7 @@ namespace IPress.Views
             [-1892910580] = "Version",
         };
 
-        internal static string ee(int id)
+        internal static string Get(int id)
         {
             return strings[id];
         }

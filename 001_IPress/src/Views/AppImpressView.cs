@@ -23,7 +23,7 @@ namespace IPress.Views
             var headerTranslation = new TranslateExtension();
             headerTranslation.Key = AppImpressViewStrings.Get(-1892936025);
             headerTranslation.Casing = AppImpressViewStrings.Get(-1892931703);
-            headerLabel.Text = (string)((global::Xamarin.Forms.Xaml.IMarkupExtension)headerTranslation).ProvideValue(null);
+            headerLabel.Text = (string)headerTranslation.ProvideValue(null);
             headerLabel.SetDynamicResource(VisualElement.StyleProperty, AppImpressViewStrings.Get(-1892926398));
 
             var header = new ContentView();
@@ -38,7 +38,7 @@ namespace IPress.Views
             var titleLabel = new Label();
             var titleTranslation = new TranslateExtension();
             titleTranslation.Key = AppImpressViewStrings.Get(-1892935497);
-            titleLabel.Text = (string)((global::Xamarin.Forms.Xaml.IMarkupExtension)titleTranslation).ProvideValue(null);
+            titleLabel.Text = (string)titleTranslation.ProvideValue(null);
             titleLabel.SetDynamicResource(VisualElement.StyleProperty, AppImpressViewStrings.Get(-1892926214));
             body.Children.Add(titleLabel);
 

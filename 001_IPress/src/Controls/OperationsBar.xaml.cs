@@ -48,9 +48,9 @@ namespace IPress.Controls
             set => SetValue(ColorBarRightProperty, value);
         }
 
-        private static void OnCountChanged(BindableObject e, object o, object x)
+        private static void OnCountChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((OperationsBar) e).RefreshOperationsBar();
+            ((OperationsBar) bindable).RefreshOperationsBar();
         }
 
         public void RefreshOperationsBar()

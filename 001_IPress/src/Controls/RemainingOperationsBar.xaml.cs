@@ -141,19 +141,19 @@ namespace IPress.Controls
         private void UpdateOperationsBar()
         {
             // avoid that a star column width is 0, zero is not working, use at least 1 instead.
-            int a = System.Math.Max(MinOperationsCount, 1);
-            int b = System.Math.Max(MaxOperationsCount - MinOperationsCount, 1);
+            int leftWidth = System.Math.Max(MinOperationsCount, 1);
+            int rightWidth = System.Math.Max(MaxOperationsCount - MinOperationsCount, 1);
 
-            GridLength gla = MaxOperationsCount > 0 
-                ? new GridLength(a, GridUnitType.Star) : new GridLength(0, GridUnitType.Absolute);
+            GridLength leftLength = MaxOperationsCount > 0 
+                ? new GridLength(leftWidth, GridUnitType.Star) : new GridLength(0, GridUnitType.Absolute);
 
-            GridLength glb = new GridLength(b, GridUnitType.Star);
+            GridLength rightLength = new GridLength(rightWidth, GridUnitType.Star);
 
             var columnDefinitionsL = barGrid.ColumnDefinitions;
             var columnDefinitionsW = minOperationsGrid.ColumnDefinitions;
 
-            columnDefinitionsW[0].Width = columnDefinitionsL[0].Width = gla;
-            columnDefinitionsW[2].Width = columnDefinitionsL[2].Width = glb;
+            columnDefinitionsW[0].Width = columnDefinitionsL[0].Width = leftLength;
+            columnDefinitionsW[2].Width = columnDefinitionsL[2].Width = rightLength;
         }
 
         /// <summary>
@@ -162,20 +162,20 @@ namespace IPress.Controls
         private void UpdatePointer()
         {
             // avoid that a star column width is 0, zero is not working, use at least 1 instead.
-            int a = System.Math.Max(Pointer, 1);
-            int b = System.Math.Max(MaxOperationsCount - Pointer, 1);
+            int leftWidth = System.Math.Max(Pointer, 1);
+            int rightWidth = System.Math.Max(MaxOperationsCount - Pointer, 1);
 
-            GridLength gla = MaxOperationsCount > 0
-                ? new GridLength(a, GridUnitType.Star) : new GridLength(0, GridUnitType.Absolute);
+            GridLength leftLength = MaxOperationsCount > 0
+                ? new GridLength(leftWidth, GridUnitType.Star) : new GridLength(0, GridUnitType.Absolute);
 
-            GridLength glb = MaxOperationsCount > 0 && Pointer == MaxOperationsCount 
-                ? new GridLength(0, GridUnitType.Absolute) :  new GridLength(b, GridUnitType.Star);
+            GridLength rightLength = MaxOperationsCount > 0 && Pointer == MaxOperationsCount 
+                ? new GridLength(0, GridUnitType.Absolute) :  new GridLength(rightWidth, GridUnitType.Star);
 
             var columnDefinitionsL = pointerGrid.ColumnDefinitions;
             var columnDefinitionsW = pointerLabelGrid.ColumnDefinitions;
 
-            columnDefinitionsW[0].Width = columnDefinitionsL[0].Width = gla;
-            columnDefinitionsW[2].Width = columnDefinitionsL[2].Width = glb;
+            columnDefinitionsW[0].Width = columnDefinitionsL[0].Width = leftLength;
+            columnDefinitionsW[2].Width = columnDefinitionsL[2].Width = rightLength;
         }
     }
 }

@@ -45,9 +45,9 @@ namespace IPress.Controls
             set { SetValue(ColorBarCenterProperty, value); }
         }
 
-        static void RefreshPointerBarChange(BindableObject e, Object o, Object x)
+        static void RefreshPointerBarChange(BindableObject bindable, Object oldValue, Object newValue)
         {
-            ((TemperatureBar)e).RefreshPointerBar();
+            ((TemperatureBar)bindable).RefreshPointerBar();
         }
 
         public void RefreshPointerBar()

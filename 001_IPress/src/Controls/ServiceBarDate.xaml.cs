@@ -52,16 +52,16 @@ namespace IPress.Controls
             MarkerGrid.ColumnDefinitions[0].Width = MonthsGrid.ColumnDefinitions[0].Width = width0;
             MarkerGrid.ColumnDefinitions[2].Width = MonthsGrid.ColumnDefinitions[2].Width = width2;
 
-            var numDays = Convert.ToInt32((MaxDate - now).Days / 30.436875);
+            var monthCount = Convert.ToInt32((MaxDate - now).Days / 30.436875);
 
-            if (numDays == 1 || numDays == -1)
+            if (monthCount == 1 || monthCount == -1)
             {
-                this.MonthCountLabel.Text = numDays.ToString();
+                this.MonthCountLabel.Text = monthCount.ToString();
                 this.MonthUnitLabel.Text = IPress.Resources.Resources.LabelMonthSingle;
             }
             else
             {
-                this.MonthCountLabel.Text = numDays.ToString();
+                this.MonthCountLabel.Text = monthCount.ToString();
                 this.MonthUnitLabel.Text = IPress.Resources.Resources.LabelMonthMultiple;
             }
         }

@@ -42,8 +42,7 @@ namespace IPress.Controls
         private void UpdateBars()
         {
             var now = DateTime.Now;
-            var nowticks = now.Ticks;
-            var firstBarWidth = new GridLength(Math.Max(nowticks - StartDate.Ticks, 1), GridUnitType.Star);
+            var firstBarWidth = new GridLength(Math.Max(now.Ticks - StartDate.Ticks, 1), GridUnitType.Star);
             var secondBarWidth = new GridLength(Math.Max(((MaxDate.Ticks / 9) * 10) - (now.Ticks / 9) * 10, 1), GridUnitType.Star);
 
             var width0 = (MaxDate > StartDate) ? firstBarWidth : new GridLength(0, GridUnitType.Absolute);

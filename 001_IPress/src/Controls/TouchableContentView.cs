@@ -64,12 +64,9 @@ namespace IPress.Controls {
                     return;
                 }
                 if (value) {
-                    Color? tapBackgroundColor = TapBackgroundColor;
-                    Color backgroundColor = base.BackgroundColor;
-                    if ((tapBackgroundColor.HasValue ? tapBackgroundColor.GetValueOrDefault() != backgroundColor : true)) {
+                    if (TapBackgroundColor != base.BackgroundColor) {
                         this.previousBackgroundColor = base.BackgroundColor;
-                        tapBackgroundColor = TapBackgroundColor;
-                        base.BackgroundColor = (Color)tapBackgroundColor;
+                        base.BackgroundColor = (Color)TapBackgroundColor;
                         return;
                     }
                 } else if (this.previousBackgroundColor != null) {
@@ -107,7 +104,7 @@ namespace IPress.Controls {
         }
 
         public async void TouchUp() {
-            await Task.Run(new Func<bool>(this.WaitForTouchDown));
+            await Task.Run(this.WaitForTouchDown);
             this.IsTapActive = false;
             if (!this.IsActive) {
                 this.clickHandler?.Invoke(this, EventArgs.Empty);

@@ -34,7 +34,7 @@ namespace IPress.Helpers
             public int NumberPressuresReached;
             public int NumberPressuresNotReached;
             public int totalOperatons;
-            public int toolOperationIllegal;
+            public int toolOperationCount;
             public IEnumerable<StructProjectStepData> structProjectStepDatas;
             public StructProjectStep() { }
         }
@@ -53,10 +53,10 @@ namespace IPress.Helpers
                 cell = new List<string>();
             }
         }
-        private class TableCell
+        private class Table
         {
             public List<TableRow> row;
-            public TableCell()
+            public Table()
             {
                 row = new List<TableRow>();
             }
@@ -77,8 +77,8 @@ namespace IPress.Helpers
         {
             if (projectData.ProjectState != ProjectState.Closed)
                 throw new Exception(ProjectProtocolResources.ExceptionIncompleteProject);
-            var cultures = App.GetCurrentCulture();
-            var fontFamilyOfRequestedCulture = cultures.TwoLetterISOLanguageName == "ja" ? PdfGenerator.meiryoFont : PdfGenerator.robotoFont;
+            var culture = App.GetCurrentCulture();
+            var fontFamilyOfRequestedCulture = culture.TwoLetterISOLanguageName == "ja" ? PdfGenerator.meiryoFont : PdfGenerator.robotoFont;
             PdfGenerator.fontTitle = new XFont(fontFamilyOfRequestedCulture, 18);
             PdfGenerator.fontPadding = new XFont(fontFamilyOfRequestedCulture, 10);
             PdfGenerator.fontCell = new XFont(fontFamilyOfRequestedCulture, 9);
@@ -86,11 +86,11 @@ namespace IPress.Helpers
             PdfGenerator.fontCellTitleTable = new XFont(fontFamilyOfRequestedCulture, 11, XFontStyle.Regular);
             PdfGenerator.fontCellTable = new XFont(fontFamilyOfRequestedCulture, 11, XFontStyle.Bold);
             PdfGenerator.fontFooter = new XFont(fontFamilyOfRequestedCulture, 7);
-            PdfGenerator.fontPageNumber = new XFont(fontFamilyOfRequestedCulture, cultures.TwoLetterISOLanguageName == "ja" ? 7 : 8);
+            PdfGenerator.fontPageNumber = new XFont(fontFamilyOfRequestedCulture, culture.TwoLetterISOLanguageName == "ja" ? 7 : 8);
             PdfGenerator.fontCellColumn = new XFont(fontFamilyOfRequestedCulture, 8, XFontStyle.Bold);
             PdfGenerator.fontHeaderSubtitle = new XFont(fontFamilyOfRequestedCulture, 12, XFontStyle.Regular);
 
-            var testdata = new DataStructPDF()
+            var reportData = new DataStructPDF()
             {
                 projectName = projectData.ProjectName ?? string.Empty,
                 creatorName = projectData.UserName ?? string.Empty,
@@ -106,7 +106,7 @@ namespace IPress.Helpers
                                     articleNumber = step.ToolCategory ?? string.Empty,
                                     serviceDate = step.LastServiceDate ?? default(DateTime),
                                     NumberPressuresReached = step.Operations.Count(o => o.OperationResult == 0),
-                                    toolOperationIllegal = step.Operations.Count,
+                                    toolOperationCount = step.Operations.Count,
                                     NumberPressuresNotReached = step.Operations.Count(o => o.OperationResult != 0),
                                     totalOperatons = step.Operations.Count,
 
@@ -120,7 +120,7 @@ namespace IPress.Helpers
                                                             }).ToArray()
                                 }).ToArray()
             };
-            return CreatePdfDocument(testdata);
+            return CreatePdfDocument(reportData);
         }
         private static PdfDocument CreatePdfDocument(DataStructPDF projectData)
         {
@@ -130,7 +130,7 @@ namespace IPress.Helpers
                                         "IPress.Resources.IconFenbeZa.png"))
             {
                 var document = new PdfDocument();
-                var pageLineCount = new List<XGraphics>();
+                var pageGraphics = new List<XGraphics>();
                 document.Info.Title = ProjectProtocolResources.ServiceReport;
                 PdfPage page = document.AddPage();
                 page.Size = PageSize.A4;
@@ -138,7 +138,7 @@ namespace IPress.Helpers
                 var currentDateTime = DateTime.Now;
 
                 XGraphics gfx = XGraphics.FromPdfPage(page);
-                pageLineCount.Add(gfx);
+                pageGraphics.Add(gfx);
 
                 XTextFormatterEx textFormatter = new XTextFormatterEx(gfx);
 
@@ -152,10 +152,10 @@ namespace IPress.Helpers
                 double endReportHight = gfx.PageSize.Height - gfx.PageSize.Height * 0.155138339;
                 double posY;
 
-                TableCell projectStepRow = new TableCell();
+                Table projectStepTable = new Table();
                 for (int i = 0; i < projectData.projectSteps.Count(); i++)
                 {
-                    List<TableRow> ToolDatarows = projectStepRow.row;
+                    List<TableRow> ToolDatarows = projectStepTable.row;
                     TableRow row = new TableRow();
                     row.cell = new List<string>
                         {
@@ -163,7 +163,7 @@ namespace IPress.Helpers
                         };
                     ToolDatarows.Add(row);
 
-                    ToolDatarows = projectStepRow.row;
+                    ToolDatarows = projectStepTable.row;
                     row = new TableRow();
                     row.cell = new List<string>
                         {
@@ -172,7 +172,7 @@ namespace IPress.Helpers
                         };
                     ToolDatarows.Add(row);
 
-                    ToolDatarows = projectStepRow.row;
+                    ToolDatarows = projectStepTable.row;
                     row = new TableRow();
                     row.cell = new List<string>
                         {
@@ -181,7 +181,7 @@ namespace IPress.Helpers
                         };
                     ToolDatarows.Add(row);
 
-                    int i2 = projectData
+                    int operationNumber = projectData
                              .projectSteps
                              .ElementAt(i)
                              .structProjectStepDatas
@@ -192,30 +192,30 @@ namespace IPress.Helpers
                         string stringbuttonpress = data.buttonpressure.HasValue ? data.buttonpressure.Value.ToString("F") : string.Empty;
                         string stringbuttonpresstime = data.buttonpresstime.HasValue ?  (App.GetCurrentCulture().TwoLetterISOLanguageName == "ja" ? data.buttonpresstime.Value.ToString("yyyy'/'MM'/'dd") : data.buttonpresstime.Value.ToString()) : string.Empty;
 
-                        List<TableRow> ToolDatarows2 = projectStepRow.row;
+                        List<TableRow> ToolDatarows2 = projectStepTable.row;
                         row = new TableRow();
                         row.cell = new List<string>
                         {
-                           i2.ToString() ,
+                           operationNumber.ToString() ,
                            stringbuttonpress,
                            stringbuttonpresstime
                         };
                         ToolDatarows2.Add(row);
-                        i2--;
+                        operationNumber--;
                     }
                     if (i != projectData.projectSteps.Count() - 1)
                     {
-                        List<TableRow> ToolDatarows3 = projectStepRow.row;
+                        List<TableRow> ToolDatarows3 = projectStepTable.row;
                         row = new TableRow();
                         row.cell = new List<string>();
                         ToolDatarows3.Add(row);
                     }
                 }
-                if (projectStepRow.row.Count % 220 != 0)
+                if (projectStepTable.row.Count % 220 != 0)
                 {
-                    for (int i = 0; i < projectStepRow.row.Count % 220; i++)
+                    for (int i = 0; i < projectStepTable.row.Count % 220; i++)
                     {
-                        List<TableRow> ToolDatarows = projectStepRow.row;
+                        List<TableRow> ToolDatarows = projectStepTable.row;
                         TableRow row = new TableRow();
                         row.cell = new List<string>
                         {
@@ -237,7 +237,7 @@ namespace IPress.Helpers
                         pagenew.Size = PageSize.A4;
                         gfx = XGraphics.FromPdfPage(pagenew);
                         XTextFormatterEx textFormattertool = new XTextFormatterEx(gfx);
-                        pageLineCount.Add(gfx);
+                        pageGraphics.Add(gfx);
                         posY = DrawHeader(gfx, projectData, false, currentDateTime, document, stream);
                     }
                 }
@@ -249,7 +249,7 @@ namespace IPress.Helpers
                     pageTotal.Size = PageSize.A4;
                     gfx = XGraphics.FromPdfPage(pageTotal);
                     XTextFormatterEx textFormattertool = new XTextFormatterEx(gfx);
-                    pageLineCount.Add(gfx);
+                    pageGraphics.Add(gfx);
                     posY = DrawHeader(gfx, projectData, false, currentDateTime, document, stream);
                 }
 
@@ -275,25 +275,25 @@ namespace IPress.Helpers
 
                 gfx.DrawLine(XPens.Black, paddingLeft, endReportHight + gfx.PageSize.Height * 0.06027667, paddingLeft + contentWidth, endReportHight + gfx.PageSize.Height * 0.06027667);
 
-                for (int i = 0; i < Math.Ceiling(projectStepRow.row.LongCount() / 220d); i++)
+                for (int i = 0; i < Math.Ceiling(projectStepTable.row.LongCount() / 220d); i++)
                 {
                     page = document.AddPage();
                     page.Size = PageSize.A4;
                     gfx = XGraphics.FromPdfPage(page);
-                    pageLineCount.Add(gfx);
+                    pageGraphics.Add(gfx);
                     textFormatter = new XTextFormatterEx(gfx);
 
                     posY = DrawHeader(gfx, projectData, true, currentDateTime, document, stream);
                     posY = DrawTableToolHeader(gfx, posY);
-                    DrawTableTool(gfx, projectStepRow.row.Skip(i * 220).Take(220), posY);
+                    DrawTableTool(gfx, projectStepTable.row.Skip(i * 220).Take(220), posY);
                 }
 
-                for (int i = 0; i < pageLineCount.Count; i++)
+                for (int i = 0; i < pageGraphics.Count; i++)
                 {
-                    DrawFooter(pageLineCount[i], projectData, (i + 1), currentDateTime, pageLineCount.Count);
+                    DrawFooter(pageGraphics[i], projectData, (i + 1), currentDateTime, pageGraphics.Count);
                 }
 
-                foreach (var item in pageLineCount)
+                foreach (var item in pageGraphics)
                 {
                     item.Dispose();
                 }
@@ -726,7 +726,7 @@ namespace IPress.Helpers
                     PdfGenerator.fontCellTitleTable,
                     XBrushes.Black,
                     new XRect(rowTableStartPosition[2], rowY, widthRowTextData[2], rowHeight));
-            int toolOpe = projectStep.toolOperationIllegal;
+            int toolOpe = projectStep.toolOperationCount;
             tableTextFormatter.DrawString(
                             toolOpe.ToString(),
                             PdfGenerator.fontCellTable,
@@ -902,12 +902,12 @@ namespace IPress.Helpers
                     double lineHeight = gfx.MeasureString(ProjectProtocolResources.TestPlaceDate, PdfGenerator.fontCellTable).Height;
 
                     int lineCount = Convert.ToInt32(Math.Ceiling(gfx.MeasureString(element.comment, PdfGenerator.fontCellTable).Width / (columnWidth * 3)));
-                    var height3 = gfx.MeasureStringExact(element.comment, PdfGenerator.fontCellTable, columnWidth * 3, lineCount, x + padding + columnWidth, posY).Height;
-                    if (endPosition < height3 + posY)
+                    var commentHeight = gfx.MeasureStringExact(element.comment, PdfGenerator.fontCellTable, columnWidth * 3, lineCount, x + padding + columnWidth, posY).Height;
+                    if (endPosition < commentHeight + posY)
                         break;
                     gfx.DrawRectangle(
                         new XSolidBrush(XColor.FromArgb(236, 236, 236)),
-                        new XRect(x, posY, width, height3 - lineHeight + lineHeight * 1.4));
+                        new XRect(x, posY, width, commentHeight - lineHeight + lineHeight * 1.4));
                     string numberString = (i + 1).ToString();
                     tableTextFormatter.DrawString(
                         numberString,
@@ -925,7 +925,7 @@ namespace IPress.Helpers
                         XBrushes.Black,
                         new XRect(x + padding + columnWidth, posY, columnWidth * 3, lineHeight * 8));
 
-                    double height2 = posY + height3;
+                    double height2 = posY + commentHeight;
                     posY = height2 - lineHeight + lineHeight * 1.4;
                 }
             }

@@ -140,10 +140,6 @@ namespace IPress.Helpers
                 XGraphics gfx = XGraphics.FromPdfPage(page);
                 pageGraphics.Add(gfx);
 
-                XTextFormatterEx textFormatter = new XTextFormatterEx(gfx);
-
-                XSize pageSize = gfx.PageSize;
-
                 double paddingRight = gfx.PageSize.Width * 0.06988;
                 double paddingLeft = gfx.PageSize.Width * 0.06988;
                 double paddingTop = gfx.PageSize.Height * 0.1595;
@@ -155,31 +151,28 @@ namespace IPress.Helpers
                 Table projectStepTable = new Table();
                 for (int i = 0; i < projectData.projectSteps.Count(); i++)
                 {
-                    List<TableRow> ToolDatarows = projectStepTable.row;
                     TableRow row = new TableRow();
                     row.cell = new List<string>
                         {
                            string.Format("{0} ({1})", ProjectProtocolResources.Tool, i + 1)
                         };
-                    ToolDatarows.Add(row);
+                    projectStepTable.row.Add(row);
 
-                    ToolDatarows = projectStepTable.row;
                     row = new TableRow();
                     row.cell = new List<string>
                         {
                            ProjectProtocolResources.SerialNumber,
                            projectData.projectSteps.ElementAt(i).serialDevice
                         };
-                    ToolDatarows.Add(row);
+                    projectStepTable.row.Add(row);
 
-                    ToolDatarows = projectStepTable.row;
                     row = new TableRow();
                     row.cell = new List<string>
                         {
                            ProjectProtocolResources.ArticleNumberShort,
                            projectData.projectSteps.ElementAt(i).articleNumber
                         };
-                    ToolDatarows.Add(row);
+                    projectStepTable.row.Add(row);
 
                     int operationNumber = projectData
                              .projectSteps
@@ -192,7 +185,6 @@ namespace IPress.Helpers
                         string stringbuttonpress = data.buttonpressure.HasValue ? data.buttonpressure.Value.ToString("F") : string.Empty;
                         string stringbuttonpresstime = data.buttonpresstime.HasValue ?  (App.GetCurrentCulture().TwoLetterISOLanguageName == "ja" ? data.buttonpresstime.Value.ToString("yyyy'/'MM'/'dd") : data.buttonpresstime.Value.ToString()) : string.Empty;
 
-                        List<TableRow> ToolDatarows2 = projectStepTable.row;
                         row = new TableRow();
                         row.cell = new List<string>
                         {
@@ -200,28 +192,26 @@ namespace IPress.Helpers
                            stringbuttonpress,
                            stringbuttonpresstime
                         };
-                        ToolDatarows2.Add(row);
+                        projectStepTable.row.Add(row);
                         operationNumber--;
                     }
                     if (i != projectData.projectSteps.Count() - 1)
                     {
-                        List<TableRow> ToolDatarows3 = projectStepTable.row;
                         row = new TableRow();
                         row.cell = new List<string>();
-                        ToolDatarows3.Add(row);
+                        projectStepTable.row.Add(row);
                     }
                 }
                 if (projectStepTable.row.Count % 220 != 0)
                 {
                     for (int i = 0; i < projectStepTable.row.Count % 220; i++)
                     {
-                        List<TableRow> ToolDatarows = projectStepTable.row;
                         TableRow row = new TableRow();
                         row.cell = new List<string>
                         {
                            "\n", "\n","\n"
                         };
-                        ToolDatarows.Add(row);
+                        projectStepTable.row.Add(row);
                     }
                 }
 
@@ -236,7 +226,6 @@ namespace IPress.Helpers
                         PdfPage pagenew = document.AddPage();
                         pagenew.Size = PageSize.A4;
                         gfx = XGraphics.FromPdfPage(pagenew);
-                        XTextFormatterEx textFormattertool = new XTextFormatterEx(gfx);
                         pageGraphics.Add(gfx);
                         posY = DrawHeader(gfx, projectData, false, currentDateTime, document, stream);
                     }
@@ -248,7 +237,6 @@ namespace IPress.Helpers
                     PdfPage pageTotal = document.AddPage();
                     pageTotal.Size = PageSize.A4;
                     gfx = XGraphics.FromPdfPage(pageTotal);
-                    XTextFormatterEx textFormattertool = new XTextFormatterEx(gfx);
                     pageGraphics.Add(gfx);
                     posY = DrawHeader(gfx, projectData, false, currentDateTime, document, stream);
                 }
@@ -256,8 +244,7 @@ namespace IPress.Helpers
                 double x = paddingLeft;
                 double y = endReportHight;
                 double width = contentWidth;
-                XSize size = gfx.PageSize;
-                double height = size.Height * 0.06027667;
+                double height = gfx.PageSize.Height * 0.06027667;
                 gfx.DrawRectangle(new XSolidBrush(XColor.FromArgb(236, 236, 236)), new XRect(x, y, width, height));
                 gfx.DrawString(
                     ProjectProtocolResources.PlaceDate,
@@ -281,7 +268,6 @@ namespace IPress.Helpers
                     page.Size = PageSize.A4;
                     gfx = XGraphics.FromPdfPage(page);
                     pageGraphics.Add(gfx);
-                    textFormatter = new XTextFormatterEx(gfx);
 
                     posY = DrawHeader(gfx, projectData, true, currentDateTime, document, stream);
                     posY = DrawTableToolHeader(gfx, posY);
@@ -667,9 +653,8 @@ namespace IPress.Helpers
                             PdfGenerator.fontCellTitleTable,
                             XBrushes.Black,
                             new XRect(rowTableStartPosition[2], rowY, widthRowTextData[2], rowHeight));
-            int totalOpe = projectStep.totalOperatons;
             tableTextFormatter.DrawString(
-                            totalOpe.ToString(),
+                            projectStep.totalOperatons.ToString(),
                             PdfGenerator.fontCellTable,
                             XBrushes.Black,
                             new XRect(rowTableStartPosition[3], rowY, widthRowTextData[3], rowHeight));
@@ -690,9 +675,8 @@ namespace IPress.Helpers
                     PdfGenerator.fontCellTitleTable,
                     XBrushes.Black,
                     new XRect(rowTableStartPosition[2], rowY, widthRowTextData[2], rowHeight));
-            int toolNumReached = projectStep.NumberPressuresReached;
             tableTextFormatter.DrawString(
-                            toolNumReached.ToString(),
+                            projectStep.NumberPressuresReached.ToString(),
                             PdfGenerator.fontCellTable,
                             XBrushes.Black,
                             new XRect(rowTableStartPosition[3], rowY, widthRowTextData[3], rowHeight));
@@ -713,9 +697,8 @@ namespace IPress.Helpers
                     PdfGenerator.fontCellTitleTable,
                     XBrushes.Black,
                     new XRect(rowTableStartPosition[2], rowY, widthRowTextData[2], rowHeight));
-            int toolNumNotReached = projectStep.NumberPressuresNotReached;
             tableTextFormatter.DrawString(
-                            toolNumNotReached.ToString(),
+                            projectStep.NumberPressuresNotReached.ToString(),
                             PdfGenerator.fontCellTable,
                             XBrushes.Black,
                             new XRect(rowTableStartPosition[3], rowY, widthRowTextData[3], rowHeight));
@@ -726,9 +709,8 @@ namespace IPress.Helpers
                     PdfGenerator.fontCellTitleTable,
                     XBrushes.Black,
                     new XRect(rowTableStartPosition[2], rowY, widthRowTextData[2], rowHeight));
-            int toolOpe = projectStep.toolOperationCount;
             tableTextFormatter.DrawString(
-                            toolOpe.ToString(),
+                            projectStep.toolOperationCount.ToString(),
                             PdfGenerator.fontCellTable,
                             XBrushes.Black,
                             new XRect(rowTableStartPosition[3], rowY, widthRowTextData[3], rowHeight));
@@ -808,10 +790,8 @@ namespace IPress.Helpers
 
         private static double GetToolTableEndPosition(XRect rect, XGraphics gfx, int row)
         {
-            var dyntable = new XTextFormatterEx(gfx);
             double lineHeight = gfx.MeasureString("F", PdfGenerator.fontPageNumber).Height;
-            double textHeightRow = (rect.Y + (row + 1) * lineHeight);
-            return textHeightRow;
+            return rect.Y + (row + 1) * lineHeight;
         }
 
         private static double GetHeightLineText(double pos, XFont font, int count)
@@ -821,7 +801,6 @@ namespace IPress.Helpers
                 PdfPage page = document.AddPage();
                 page.Size = PageSize.A4;
                 XGraphics gfx = XGraphics.FromPdfPage(page);
-                XTextFormatterEx textFormatter = new XTextFormatterEx(gfx);
                 return pos + gfx.MeasureString(ProjectProtocolResources.TestPlaceDate, font).Height * (count);
             }
         }

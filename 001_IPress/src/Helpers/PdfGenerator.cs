@@ -260,7 +260,7 @@ namespace IPress.Helpers
                     x + width / 4,
                     y + (gfx.MeasureString(ProjectProtocolResources.TestPlaceDate, PdfGenerator.fontHeaderSubtitle).Height));
 
-                gfx.DrawLine(XPens.Black, paddingLeft, endReportHight + gfx.PageSize.Height * 0.06027667, paddingLeft + contentWidth, endReportHight + gfx.PageSize.Height * 0.06027667);
+                gfx.DrawLine(XPens.Black, paddingLeft, endReportHight + height, paddingLeft + contentWidth, endReportHight + height);
 
                 for (int i = 0; i < Math.Ceiling(projectStepTable.row.LongCount() / 220d); i++)
                 {
@@ -451,7 +451,7 @@ namespace IPress.Helpers
                     new XRect(paddingLeft + padding + columnWidth * 1.1 + columnWidth, posY, columnWidth + columnWidth * 0.9, rowHeight),
                     XStringFormats.CenterLeft);
 
-                posY = posY + rowHeight + gfx.PageSize.Height * 0.008718395;
+                posY = posY + rowHeight + padding;
             }
 
             return posY;

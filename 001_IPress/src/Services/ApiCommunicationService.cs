@@ -134,12 +134,12 @@ namespace IPress.Services
 
                 OperationDate = o.OperationDate.HasValue ? new DateTimeOffset(o.OperationDate.Value).ToUnixTimeSeconds() : 0,
                 Temperature = o.Temperature,
-                Pressure = ph(o.Pressure ?? double.NaN),
+                Pressure = ToDecimalOrNull(o.Pressure ?? double.NaN),
 
                 TotalOperatingTime = o.Samples,
                 BatteryVoltageMain = o.BatteryVoltageMain,
 
-                TotalCurrentConsumption = ph(o.CurrentConsumption ?? double.NaN),
+                TotalCurrentConsumption = ToDecimalOrNull(o.CurrentConsumption ?? double.NaN),
 
                 OperationStopId = o.OperationStopId,
                 OperationInfoId = o.OperationInfoId
@@ -176,7 +176,7 @@ namespace IPress.Services
 
         #region Helper Methods
 
-        private static decimal? ph(double d)
+        private static decimal? ToDecimalOrNull(double d)
         {
             if (double.IsNaN(d)) return null;
             if (double.IsInfinity(d)) return null;

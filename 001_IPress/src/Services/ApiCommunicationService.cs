@@ -34,7 +34,7 @@ namespace IPress.Services
             return await _authenticationManager.HttpPutAuthenticatedAsync("me", dto);
         }
 
-                public async Task<HttpResponse<ProjectListItemDto[]>> GetProjectsAsync()
+        public async Task<HttpResponse<ProjectListItemDto[]>> GetProjectsAsync()
         {
             var result = await _authenticationManager.HttpGetAuthenticatedAsync<ProjectListItemDto[]>("projects").ConfigureAwait(true);
             if (result.Result == HttpResult.Success)

@@ -64,9 +64,9 @@ namespace IPress.Services
         {
             System.Console.WriteLine("Config brand " + settings.BrandName);
             // Serialize message
-            var json_config = settings.Serialize();
+            var settingsData = settings.Serialize();
             // Save it
-            _fileHandler.WriteBinaryFile(App.SETTINGS_FILE_NAME, json_config);
+            _fileHandler.WriteBinaryFile(App.SETTINGS_FILE_NAME, settingsData);
         }
 
         #endregion

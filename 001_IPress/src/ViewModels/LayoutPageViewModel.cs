@@ -25,7 +25,7 @@ namespace IPress.ViewModels
         private IBluetoothLEDevice _toolToConnect;
         private bool _isLoading;
         private bool _isLoadingInBackground;
-        private bool _isMenuButtonVisible;
+        private bool _canGoBack;
         private View _currentView;
         private readonly IEnumerable<string> _menuItems;
         private bool _isMenuVisible;
@@ -64,7 +64,7 @@ namespace IPress.ViewModels
         /// <summary>
         /// Gets if the page can be navigated back
         /// </summary>
-        public bool CanGoBack { get => _isMenuButtonVisible; private set => Set(ref _isMenuButtonVisible, value); }
+        public bool CanGoBack { get => _canGoBack; private set => Set(ref _canGoBack, value); }
 
         /// <summary>
         /// Gets the view which should be shown as child of the layout view
@@ -246,17 +246,17 @@ namespace IPress.ViewModels
             return false;
         }
 
-        private void OnViewAppear(View e)
+        private void OnViewAppear(View view)
         {
-            if (e.BindingContext is ViewModelBase vm)
+            if (view.BindingContext is ViewModelBase vm)
             {
                 vm?.OnAppearing();
             }
         }
 
-        private void OnViewDissappear(View e)
+        private void OnViewDissappear(View view)
         {
-            if (e.BindingContext is ViewModelBase vm)
+            if (view.BindingContext is ViewModelBase vm)
             {
                 vm?.OnDisapppearing();
             }

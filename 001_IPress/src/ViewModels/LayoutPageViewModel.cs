@@ -284,10 +284,9 @@ namespace IPress.ViewModels
             {
                 IsLoading = true;
                 var url = await _auth.GetPrivacyPolicyUrlAsync();
-                string actualUrl = url;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    var view = new DataPrivacyView(actualUrl);
+                    var view = new DataPrivacyView(url);
                     Navigate(view, false);
                 });
             }

@@ -469,8 +469,8 @@ namespace IPress.ViewModels
 
             for (var idx = 0; idx < Math.Min(toolInfo.TotalOperations, 6); idx++)
             {
-                var first = await zenmebexTool.GetHistoryDataAsync(idx);
-                historyData.Add(first);
+                var operation = await zenmebexTool.GetHistoryDataAsync(idx);
+                historyData.Add(operation);
             }
 
             this.historyData = historyData;
@@ -525,8 +525,8 @@ namespace IPress.ViewModels
                 CrimpsWarn = Convert.ToInt32(max * warnPercent);
 
                 // Measure current battery voltage against battery charged voltage
-                var remainingCrimps = Math.Min(Math.Max(((toolInfo.BatteryVoltage / 1000.0) - (toolInfo.BatteryVoltageEmpty / 1000.0)) / (SelectedBattery.VoltageFullyCharged - (toolInfo.BatteryVoltageEmpty / 1000.0)), 0), 1);
-                RemainingCrimps = Convert.ToInt32(max * remainingCrimps);
+                var remainingPercent = Math.Min(Math.Max(((toolInfo.BatteryVoltage / 1000.0) - (toolInfo.BatteryVoltageEmpty / 1000.0)) / (SelectedBattery.VoltageFullyCharged - (toolInfo.BatteryVoltageEmpty / 1000.0)), 0), 1);
+                RemainingCrimps = Convert.ToInt32(max * remainingPercent);
             }
             catch (Exception ex)
             {

@@ -42,8 +42,7 @@ namespace IPress.ViewModels
         {
             get
             {
-                var trimmedStringOrDefaultValueIfNull = (_inputCompany ?? string.Empty).Trim();
-                return trimmedStringOrDefaultValueIfNull;
+                return (_inputCompany ?? string.Empty).Trim();
             }
             set => Set(ref _inputCompany, value);
         }
@@ -52,8 +51,7 @@ namespace IPress.ViewModels
         {
             get
             {
-                var trimmedStringOrDefaultValueIfNull = (_inputFirstName ?? string.Empty).Trim();
-                return trimmedStringOrDefaultValueIfNull;
+                return (_inputFirstName ?? string.Empty).Trim();
             }
             set => Set(ref _inputFirstName, value);
         }
@@ -62,8 +60,7 @@ namespace IPress.ViewModels
         {
             get
             {
-                var trimmedStringOrDefaultValueIfNull = (_inputLastName ?? string.Empty).Trim();
-                return trimmedStringOrDefaultValueIfNull;
+                return (_inputLastName ?? string.Empty).Trim();
             }
             set => Set(ref _inputLastName, value);
         }

@@ -38,9 +38,9 @@ namespace IPress.Views
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
-                    foreach (DiscoveredBluetoothLEDevice newTool in e.OldItems)
+                    foreach (DiscoveredBluetoothLEDevice oldTool in e.OldItems)
                     {
-                        RemoveButton(newTool);
+                        RemoveButton(oldTool);
                     }
                     break;
 
@@ -57,28 +57,28 @@ namespace IPress.Views
             }
         }
 
-        private void AddButton(DiscoveredBluetoothLEDevice e)
+        private void AddButton(DiscoveredBluetoothLEDevice tool)
         {
             Button button = new Button
             {
-                Text = e.Device.Name.ToUpper(),
+                Text = tool.Device.Name.ToUpper(),
                 Command = viewModel.ConnectToolCommand,
-                CommandParameter = e
+                CommandParameter = tool
             };
             button.Style = (Style)Application.Current.Resources["DiscoveredToolButtonStyle"];
 
             Device.BeginInvokeOnMainThread(() => DiscoveredToolsContent.Children.Add(button));
 
-            buttonIds.Add(e, button.Id);
+            buttonIds.Add(tool, button.Id);
         }
 
-        private void RemoveButton(DiscoveredBluetoothLEDevice e)
+        private void RemoveButton(DiscoveredBluetoothLEDevice tool)
         {
-            Guid buttonId = buttonIds[e];
+            Guid buttonId = buttonIds[tool];
 
             Device.BeginInvokeOnMainThread(() => DiscoveredToolsContent.Children.Remove(DiscoveredToolsContent.Children.Single(x => x.Id == buttonId)));
 
-            buttonIds.Remove(e);
+            buttonIds.Remove(tool);
         }
     }
 }

@@ -12,34 +12,34 @@ namespace IPress.Views
         ProjectViewModel viewModel;
         string PlaceholderComment = IPress.Resources.Resources.PlaceholderComment;
 
-        ProjectDetailsControl pDC = new ProjectDetailsControl();
-        ProjectOperationsControl pOC = new ProjectOperationsControl();
+        ProjectDetailsControl projectDetails = new ProjectDetailsControl();
+        ProjectOperationsControl projectOperations = new ProjectOperationsControl();
 
         public ProjectView()
         {
             InitializeComponent();
             viewModel = (ProjectViewModel)this.BindingContext;
-            pDC.BindingContext = viewModel;
-            pOC.BindingContext = viewModel;
+            projectDetails.BindingContext = viewModel;
+            projectOperations.BindingContext = viewModel;
 
             tapProjectInfo_Tapped(this, System.EventArgs.Empty);
         }
 
         public int? ProjectId { get { return viewModel.ProjectId; } set { viewModel.ProjectId = value; } }
 
-        void tapProjectInfo_Tapped(object e, System.EventArgs o)
+        void tapProjectInfo_Tapped(object sender, System.EventArgs e)
         {
             projectInfoActiveMarker.IsVisible = true;
             projectOperationsActiveMarker.IsVisible = false;
-            setContentView.Content = pDC;
+            setContentView.Content = projectDetails;
             tableViewScrollView.ScrollToAsync(0,0,false);
         }
 
-        void tapProjectOperations_Tapped(object e, System.EventArgs o)
+        void tapProjectOperations_Tapped(object sender, System.EventArgs e)
         {
             projectInfoActiveMarker.IsVisible = false;
             projectOperationsActiveMarker.IsVisible = true;
-            setContentView.Content = pOC;
+            setContentView.Content = projectOperations;
             tableViewScrollView.ScrollToAsync(0,0,false);
         }
     }

@@ -25,7 +25,7 @@ namespace IPress.Views
 
             VM = (AppSettingsViewModel)BindingContext;
             VM.PropertyChanged += VM_Settings_PropertyChanged;
-            VM_Languages_CollectionChanged(VM.Languages, VM.PressureUnits);
+            AddLanguageAndPressureUnitButtons(VM.Languages, VM.PressureUnits);
             SynchronizeLanguageButtons();
             SynchronizePressureUnitButtons();
         }
@@ -79,31 +79,31 @@ namespace IPress.Views
             StackLayout_PressureUnits.Children.Single(l => l.Id.Equals(guid)).BackgroundColor = (Color)Application.Current.Resources["LightShadowColor"];
         }
 
-        void VM_Languages_CollectionChanged(IEnumerable<CultureInfo> languages, IEnumerable<PressureUnit> pressureUnits)
+        void AddLanguageAndPressureUnitButtons(IEnumerable<CultureInfo> languages, IEnumerable<PressureUnit> pressureUnits)
         {
-            foreach (var p in languages)
+            foreach (var language in languages)
             {
-                var b = new Button()
+                var button = new Button()
                 {
-                    Text = p.NativeName.ToUpper(),
+                    Text = language.NativeName.ToUpper(),
                     Command = VM.ChangeLanguageCommand,
-                    CommandParameter = p,
+                    CommandParameter = language,
                     Style = (Style)Application.Current.Resources["SettingsButtonStyle"]
                 };
-                StackLayout_Languages.Children.Add(b);
-                _languageButtons.Add(p, b.Id);
+                StackLayout_Languages.Children.Add(button);
+                _languageButtons.Add(language, button.Id);
             }
-            foreach (var p in pressureUnits)
+            foreach (var unit in pressureUnits)
             {
-                var b = new Button()
+                var button = new Button()
                 {
-                    Text = p.ToString().ToUpper(),
+                    Text = unit.ToString().ToUpper(),
                     Command = VM.ChangePressureUnitCommand,
-                    CommandParameter = p,
+                    CommandParameter = unit,
                     Style = (Style)Application.Current.Resources["SettingsButtonStyle"]
                 };
-                StackLayout_PressureUnits.Children.Add(b);
-                _pressureUnitButtons.Add(p, b.Id);
+                StackLayout_PressureUnits.Children.Add(button);
+                _pressureUnitButtons.Add(unit, button.Id);
             }
         }
     }

@@ -127,7 +127,7 @@ namespace IPress.Helpers
             using (var stream = Assembly
                     .GetExecutingAssembly()
                     .GetManifestResourceStream(
-                                        "IPress.Resources.IconFenbeZa.png"))
+                                        "IPress.Resources.ReportLogo.png"))
             {
                 var document = new PdfDocument();
                 var pageGraphics = new List<XGraphics>();

@@ -86,10 +86,11 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         }
         //Buffer füllen
         dataBuffer.AddRange(data);
+        int reportedFullLength = responseObject.GetReportedFullLength(dataBuffer.ToArray());
         //Wenn Antwort fehlerhaft Ende
-        if (dataBuffer.Count > responseObject.GetReportedFullLength(dataBuffer.ToArray()))
+        if (dataBuffer.Count > reportedFullLength)
         {
-          Logger.WriteToLog(String.Format("Response Invalid (has error response?) Expected length: {0}, Actual length: {1}, Raw Response: {2}", responseObject.GetReportedFullLength(dataBuffer.ToArray()), dataBuffer.Count, BitConverter.ToString(data)), LogLevel.Debug);
+          Logger.WriteToLog(String.Format("Response Invalid (has error response?) Expected length: {0}, Actual length: {1}, Raw Response: {2}", reportedFullLength, dataBuffer.Count, BitConverter.ToString(data)), LogLevel.Debug);
           dataBuffer.Clear();
           dataBuffer.Capacity = 0;
           return;
@@ -107,7 +108,7 @@ namespace Zenmebex.Communication.BluetoothLE.TerminalIO
         if (dataBufferLength == 0)
         {
           //Anwort parsen
-          dataBufferLength = responseObject.GetReportedFullLength(dataBuffer.ToArray());
+          dataBufferLength = reportedFullLength;
         }
         if (dataBuffer.Count >= dataBufferLength)
         {
